@@ -1,0 +1,5 @@
+using System;
+
+namespace Rendavan.Environment
+{
+}

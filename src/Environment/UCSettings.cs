@@ -1,0 +1,11 @@
+using System;
+
+namespace Rendavan.Environment
+{
+    /// <summary>
+    /// Adds nothing to Settings.
+    /// </summary>
+    public class UCSettings : Settings
+    {
+    }
+}

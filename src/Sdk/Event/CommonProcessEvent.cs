@@ -1,0 +1,12 @@
+namespace Rendavan.Sdk.Event
+{
+	/// <summary>
+	/// Summary description for CommonProcessEvent.
+	/// </summary>
+	public class CommonProcessEvent : AbstractEvent
+	{
+		public CommonProcessEvent(){
+			
+		}
+	}
+}
