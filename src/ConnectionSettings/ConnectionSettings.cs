@@ -110,7 +110,7 @@ namespace Rendavan.ConnectionSettings
             catch (Exception)
             {
                 maxAttempts = 3;
-                logger.Logger.Log(LogLevel.Warning, "Error ocurred reading from Environment Manager property HttpsPackageRetryLimit");
+                logger.Logger.Log(LogLevel.WARNING, "Error ocurred reading from Environment Manager property HttpsPackageRetryLimit");
             }
 
             try
@@ -122,7 +122,7 @@ namespace Rendavan.ConnectionSettings
 
                 if (null == csb)
                 {
-                    logger.Logger.Log(LogLevel.Info, String.Format("Creating a new Connection Settings Bean instance to Host: {0}",uri.Host));
+                    logger.Logger.Log(LogLevel.INFO, String.Format("Creating a new Connection Settings Bean instance to Host: {0}",uri.Host));
                 
                     Telrevex.ConnectionSettings.ConnectionSettings cs = new Telrevex.ConnectionSettings.ConnectionSettings();
                     cs.Logger = logger.Logger;
@@ -157,13 +157,13 @@ namespace Rendavan.ConnectionSettings
                     connectionList.Add(uri.Host, csb);
                 }
                 else
-                    logger.Logger.Log(LogLevel.Info, String.Format("Connection settings bean found for {0}",uri.Host));
+                    logger.Logger.Log(LogLevel.INFO, String.Format("Connection settings bean found for {0}",uri.Host));
 
 
             }
             catch (Exception e)
             {
-                logger.Logger.Log(LogLevel.Error, "An error ocurred getting a connection settings bean: ", e);
+                logger.Logger.Log(LogLevel.ERROR, "An error ocurred getting a connection settings bean: ", e);
                 // A null reference, for example a null csb returned by the dialog, is turned into
                 // a ConnectException so callers see a connection failure.
                 if ( e is NullReferenceException )

@@ -1,8 +1,8 @@
 using System;
 using System.Management;
 using System.Collections;
-using Tvt.XmlPackageProcessor;
-using Tvt.Util.Log;
+using Telrevex.XmlPackageProcessor;
+using Telrevex.Util.Log;
 using Rendavan.Beans;
 using Rendavan.Util.Log;
 using Rendavan.Sdk.Event;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Text;
-using Tvt.XmlPackageProcessor;
-using Tvt.Util.Log;
+using Telrevex.XmlPackageProcessor;
+using Telrevex.Util.Log;
 using Rendavan.Beans;
 using Rendavan.Util.Log;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
-using Tvt.XmlPackageProcessor;
-using Tvt.Util.Log;
+using Telrevex.XmlPackageProcessor;
+using Telrevex.Util.Log;
 using Rendavan.Beans;
 using Rendavan.Util.Log;
 using Rendavan.Sdk.Event;

@@ -1,6 +1,6 @@
 using System;
-using Tvt.XmlPackageProcessor;
-using Tvt.Util.Log;
+using Telrevex.XmlPackageProcessor;
+using Telrevex.Util.Log;
 using Rendavan.Beans;
 using Rendavan.Util.Log;
 using Rendavan.Sdk.Event;

@@ -1,6 +1,6 @@
 using System;
 using Rendavan.Util.Log;
-using Tvt.Util.Log;
+using Telrevex.Util.Log;
 
 namespace Rendavan.Egather
 {

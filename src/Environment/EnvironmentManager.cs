@@ -9,11 +9,9 @@ using System.IO.Compression;
 using System.Security.Principal;
 using System.ServiceProcess;
 
-using Tvt.Cryptography;
-using Rendavan.CmdProcessor;
 using Rendavan.Util.Log;
 using Rendavan.Engine;
-using Tvt.Util;
+using Telrevex.Util;
 
 namespace Rendavan.Environment
 {	
@@ -146,7 +144,7 @@ namespace Rendavan.Environment
 				type[5]= @"\Preferences";
 
 				MatchingTable.Table();
-				logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Starting Environment Manager...");
+				logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Starting Environment Manager...");
 				
 			string startFile= EnvironmentManager.InstallDirectory + "\\" + "start.reg";
 			string runonceFile= EnvironmentManager.InstallDirectory + "\\" + "runonce.reg";
@@ -203,14 +201,14 @@ namespace Rendavan.Environment
 
 				if (recoveryFlag.Equals(TRUE))
 				{
-					logger.Logger.Log(Tvt.Util.Log.Level.SEVERE, e.Message);
+					logger.Logger.Log(Telrevex.Util.Log.Level.SEVERE, e.Message);
 					Settings.setRegistryValueSZ(root,@"SOFTWARE\Evritra\System Update\Preferences\UCSettings\General","RecoveryFlag",FALSE);		
 					RecoveryFlag = FALSE;
 					throw new EnvManShutDownException("Error loading properties from Windows Registry.");
 				}
 				else
 				{
-					logger.Logger.Log(Tvt.Util.Log.Level.SEVERE, e.Message);
+					logger.Logger.Log(Telrevex.Util.Log.Level.SEVERE, e.Message);
 					
 					this.path= EnvironmentManager.InstallDirectory + @"default\default.reg";
 					regFilesProcessor(path, false);
@@ -479,7 +477,7 @@ namespace Rendavan.Environment
 			Console.WriteLine("Does " + path + " file exist?");
 			if( file.Exists )
 			{				
-				logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Running the " + path + " file");
+				logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Running the " + path + " file");
 				Console.WriteLine("True");
 				
 				Process install= new Process();	
@@ -500,20 +498,20 @@ namespace Rendavan.Environment
 				}
 				catch(Exception e)
 				{
-					logger.Logger.Log(Tvt.Util.Log.Level.INFO, e.Message );
+					logger.Logger.Log(Telrevex.Util.Log.Level.INFO, e.Message );
 				
 				}
 			}
 			if( delete && file.Exists )
 			{
-				logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Delating " + path + " file");
+				logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Delating " + path + " file");
 				file.Delete();
 			}
 		}
 		
 		public void fillUCAttributes(string RegRoot, string Type, string ProductKey)
 		{
-			logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Filling UC Attributes values");
+			logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Filling UC Attributes values");
 	
 				UCInterface rs= new RUCSettings(Type,ProductKey,RegRoot);
 
@@ -592,7 +590,7 @@ namespace Rendavan.Environment
 
 		public  void fillUserAttributes(string RegRoot,string Type,string ProductKey)
 		{
-			logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Filling User Attributes values.");
+			logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Filling User Attributes values.");
 
 			UserInterface setting = new RUserSettings(Type,ProductKey,RegRoot);
 			
@@ -641,7 +639,7 @@ namespace Rendavan.Environment
 		public  void fillUCReg(string RegRoot, string Type, string ProductKey)
 		{						
 			
-			logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Actualizing " + Type + " UC Windows Registry values.");
+			logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Actualizing " + Type + " UC Windows Registry values.");
 						
 			UCInterface rs= new RUCSettings(Type,ProductKey,RegRoot);
 
@@ -683,7 +681,7 @@ namespace Rendavan.Environment
 
 		public  void fillUserReg(string RegRoot,string Type,string ProductKey)
 		{
-			logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Actualizing " + Type + " User Windows Registry values.");
+			logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Actualizing " + Type + " User Windows Registry values.");
 			
 			UserInterface rs= new RUserSettings(Type,ProductKey,RegRoot);
 			
@@ -782,7 +780,7 @@ namespace Rendavan.Environment
 		
 		public void closeEM()
 		{
-			logger.Logger.Log(Tvt.Util.Log.Level.INFO, "Closing Environment Manager.");
+			logger.Logger.Log(Telrevex.Util.Log.Level.INFO, "Closing Environment Manager.");
 			fillUCReg(regroot[2], type[2],level[2]);
 			fillUserReg(regroot[2], type[2],level[2]);
 		}

@@ -6,10 +6,10 @@ using System.Security.AccessControl;
 using System.Security.Permissions;
 using Microsoft.Win32;
 using Rendavan.Util.Log;
-using Tvt.Util.Log;
+using Telrevex.Util.Log;
 using Rendavan.Beans;
 using Rendavan.Gur;
-using Tvt.XmlPackageProcessor;
+using Telrevex.XmlPackageProcessor;
 
 using Rendavan.Engine;
 using Rendavan.Environment;

@@ -1,5 +1,5 @@
 using System;
-using Tvt.XmlPackageProcessor;
+using Telrevex.XmlPackageProcessor;
 using Rendavan.Beans;
 
 namespace Rendavan.GenericPackageInstaller

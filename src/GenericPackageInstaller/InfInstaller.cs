@@ -7,7 +7,7 @@ using System.Security.Permissions;
 using Microsoft.Win32;
 using Rendavan.Gur;
 using Rendavan.Util.Log;
-using Tvt.Util.Log;
+using Telrevex.Util.Log;
 using Rendavan.Beans;
 using Rendavan.Engine;
 

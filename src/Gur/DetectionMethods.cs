@@ -6,10 +6,9 @@ using Rendavan.Beans;
 using Rendavan.Xml2DataDetection;
 using System.ServiceProcess;
 
-using Tvt.Core;
-using Tvt.Util;
-using Tvt.Util.Log;
-using Tvt.XmlPackageProcessor;
+using Telrevex.Util;
+using Telrevex.Util.Log;
+using Telrevex.XmlPackageProcessor;
 
 using Rendavan.Egather;
 using Rendavan.Environment;

@@ -185,16 +185,16 @@ namespace Rendavan.Gur
             switch (inf)
             {
                 case 0:
-                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + ")"+Environment.NewLine);
+                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + ")"+System.Environment.NewLine);
                     break;
                 case 1:
-                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + ")" + Environment.NewLine);
+                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + ")" + System.Environment.NewLine);
                     break;
                 case 2:
-                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + "), " + this.NodeValue + Environment.NewLine);
+                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + "), " + this.NodeValue + System.Environment.NewLine);
                     break;
                 case 3:
-                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + "), " + this.NodeValue + ", " + this.NodePath+Environment.NewLine);
+                    sBuilder.Append(blanks + "-" + this.Id + "(" + this.Eval + "), " + this.NodeValue + ", " + this.NodePath+System.Environment.NewLine);
                     break;
             }
 

@@ -1,5 +1,4 @@
 using Rendavan.Gur;
-using Rendavan.Sdk.Core;
 using System.Windows.Forms;
 
 namespace Rendavan.Gur

@@ -246,16 +246,16 @@ namespace Rendavan.Gur
 					{
 						switch( typeNumber )
 						{
-							case ( uint )RegType.SZ:
+							case ( uint )RegType.STRING:
 								type = "String";
 								break;
-							case ( uint )RegType.BINARY:
+							case ( uint )RegType.BYTEARRAY:
 								type = "Byte[]";
 								break;
-							case ( uint )RegType.DWORD:
+							case ( uint )RegType.INT32:
 								type = "Int32";
 								break;
-							case ( uint )RegType.MULTI_SZ:
+							case ( uint )RegType.STRINGARRAY:
 								type = "String[]";
 								break;
 							default:

@@ -8,7 +8,7 @@ using Rendavan.Gui.CustomComponents;
 using Rendavan.Gui.Util;
 using Rendavan.Beans;
 using Rendavan.Environment;
-using Tvt.XmlPackageProcessor;
+using Telrevex.XmlPackageProcessor;
 using Rendavan.Util.Log;
 
 namespace Rendavan.Gui.FlowScreens {

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Rendavan.Gui.CustomComponents.Step;
 using Microsoft.Win32;
-using Rendavan.Sdk.Core;
 using Rendavan.Gur;
 
 namespace Rendavan.Gui.Util{

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using Rendavan.Sdk.Core;
 
 namespace Rendavan.Gui.Util
 {
