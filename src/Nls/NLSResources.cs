@@ -241,16 +241,14 @@ namespace Rendavan.Nls
 				// the placeholder.
 				MatchCollection matches = Regex.Matches(sb.ToString(), "{\\S*}");
 
-				// Only the last match survives the loop, so only that placeholder name is
-				// substituted.
+				result = sb.ToString();
 				foreach(Match m in matches)
 				{
 					aux2 = m.Value;
 					if((aux2.Length - 2) > 0)
 						aux = aux2.Substring(1, aux2.Length -2);
+					result = result.Replace(aux2, this.NoTranslatedStrings[aux]);
 				}
-
-				result = sb.ToString().Replace(aux2, this.NoTranslatedStrings[aux]);
 			} 
 			catch (Exception ex) 
 			{

@@ -1,0 +1,14 @@
+using System;
+
+namespace Telrevex.Nls
+{
+	/// <summary>
+	/// A resource file could not be read.
+	/// </summary>
+	public class ResourceNotLoadedException : Exception
+	{
+		public ResourceNotLoadedException(string message, Exception inner) : base(message, inner)
+		{
+		}
+	}
+}
