@@ -23,6 +23,7 @@ namespace Rendavan.Tests
 	{
 		public static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
 		public static readonly string Stubs;
+		public static readonly string Data;
 		public static readonly string Machine = System.Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
 
 		static Install()
@@ -31,6 +32,7 @@ namespace Rendavan.Tests
 			while (!Directory.Exists(Path.Combine(dir, "stubs")))
 				dir = Path.GetDirectoryName(dir.TrimEnd('/'));
 			Stubs = Path.Combine(dir, "stubs");
+			Data = Path.Combine(dir, "tests", "data");
 			Assert.False(string.IsNullOrEmpty(Machine), "MONO_REGISTRY_PATH must name the tests' registry folder");
 			if (Directory.Exists(Machine))
 				Directory.Delete(Machine, true);

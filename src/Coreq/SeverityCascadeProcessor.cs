@@ -33,7 +33,7 @@ namespace Rendavan.Coreq
 		}
 
 		/// <summary>
-		/// Gives update the severity of any co-requisite in the list whose numeric type is lower,
+		/// Gives any co-requisite in the list whose numeric type is higher the severity of update,
 		/// then recurses into that co-requisite. A lower number is treated as more severe.
 		/// </summary>
 		private void OverrideCoreqsSeverity(Update update, Update[] updates)
@@ -45,10 +45,10 @@ namespace Rendavan.Coreq
 				for(int i = 0; i < coreqs.Length; i++)
 				{
 					referenceUpdate = FindUpdateByCoreqID(updates, coreqs[i]);
-					if ((referenceUpdate != null) && (Convert.ToInt32(referenceUpdate.Package.Severity.Type) < Convert.ToInt32(update.Package.Severity.Type)))
+					if ((referenceUpdate != null) && (Convert.ToInt32(update.Package.Severity.Type) < Convert.ToInt32(referenceUpdate.Package.Severity.Type)))
 					{
 						// Coreq severity lower than update severity, change this lower severity for a higher one.
-						update.Package.Severity = referenceUpdate.Package.Severity;
+						referenceUpdate.Package.Severity = update.Package.Severity;
 						// Check for more coreqs in the override severity update.
 						OverrideCoreqsSeverity(referenceUpdate, updates);
 					}

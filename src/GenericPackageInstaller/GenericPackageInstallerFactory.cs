@@ -20,11 +20,11 @@ namespace Rendavan.GenericPackageInstaller
       {
          switch(update.Package.Install.Type)
          {
-            case InstallType.CMD:
+            case InstallType.CMD_LINE:
               return new CmdInstaller(update);
             case InstallType.SHELL:
               return new ShellInstaller(update);
-            case InstallType.INF:
+            case InstallType.INF_CMD:
               return new InfInstaller(update);
             default:
               throw new Exception(String.Format("Intallation {0} type is not supported", update.Package.Install.Type));
