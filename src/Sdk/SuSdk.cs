@@ -1,0 +1,168 @@
+using System;
+using System.Collections;
+using System.Threading;
+using Rendavan.Beans;
+using Rendavan.Egather;
+using Rendavan.Engine;
+using Rendavan.Engine.Task;
+using Rendavan.Environment;
+using Rendavan.Sdk.Event;
+using Rendavan.Sdk.Exceptions;
+using Rendavan.Util.Log;
+
+namespace Rendavan.Sdk
+{
+	/// <summary>
+	/// The engine's entry point. One instance runs at a time on this machine; it runs one task at
+	/// a time, on the caller's thread, and returns copies of the updates it finds.
+	/// </summary>
+	public class SuSdk
+	{
+		private const string LOCK_NAME= "Rendavan.SuSdk";
+		private const string EXECUTABLE= "Rendavan.exe";
+
+		private static SuSdk instance= null;
+		private static object instanceLock= new object();
+		private static RendavanLogger logger= RendavanLogger.Instance;
+
+		private Semaphore machineLock;
+		private object taskLock= new object();
+		private Task currentTask;
+		private bool cancelled;
+		private bool shutDown;
+		private string applicationId;
+
+		private SuSdk()
+		{
+			machineLock= new Semaphore(1, 1, LOCK_NAME);
+			if(!machineLock.WaitOne(0))
+				throw new AnotherInstanceRunningException("Another instance of " + EnvironmentManager.ProductName + " is running");
+		}
+
+		/// <summary>
+		/// The instance; after ShutDownApplication a new one.
+		/// </summary>
+		public static SuSdk Instance
+		{
+			get
+			{
+				lock(instanceLock)
+				{
+					if(instance == null)
+						instance= new SuSdk();
+					return instance;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The application whose updates are searched for (the packages' TargetApps); null for all.
+		/// </summary>
+		public string ApplicationId
+		{
+			internal get { return applicationId; }
+			set { applicationId= value; }
+		}
+
+		/// <summary>
+		/// Starts the application again with the arguments of its last start.
+		/// </summary>
+		public static void RestartApplication()
+		{
+			System.Diagnostics.Process.Start(EnvironmentManager.InstallDirectory + EXECUTABLE, EnvironmentManager.Instance.LastLaunchedArgs);
+		}
+
+		private void Run(Task task)
+		{
+			lock(taskLock)
+			{
+				cancelled= false;
+				currentTask= task;
+				try
+				{
+					task.StartExecution();
+				}
+				finally
+				{
+					currentTask= null;
+				}
+			}
+		}
+
+		private static Update[] Copies(IList updates)
+		{
+			Update[] copies= new Update[updates.Count];
+			for(int i= 0; i < copies.Length; i++)
+				copies[i]= ((Update)updates[i]).CloneUpdate();
+			return copies;
+		}
+
+		public SystemProperties GetSystemProperties()
+		{
+			HelloTask task= new HelloTask();
+			Run(task);
+			return (SystemProperties)task.Response[0];
+		}
+
+		/// <summary>
+		/// The updates that apply to this machine: the new ones as PICK_LIST, and those deferred
+		/// or declined before; none after a cancel.
+		/// </summary>
+		public Update[] GetApplicableUpdates()
+		{
+			ApplicableUpdatesTask task= new ApplicableUpdatesTask();
+			Run(task);
+			return cancelled ? new Update[0] : Copies(task.Response);
+		}
+
+		public Update[] GetUpdatesByStatus(UpdateStatus status)
+		{
+			return Copies(DataBase.Instance.GetUpdateWithStatus(status));
+		}
+
+		public bool IsTaskRunning()
+		{
+			Task task= currentTask;
+			return task != null && task.Running;
+		}
+
+		public TaskEvent getCurrentTaskProgress()
+		{
+			return currentTask.Progress;
+		}
+
+		public void CancelCurrentTask()
+		{
+			Task task= currentTask;
+			if(task != null)
+			{
+				cancelled= true;
+				task.Cancel();
+			}
+		}
+
+		/// <summary>
+		/// Cancels the running task, saves the database and the settings, forgets the gathered
+		/// facts and lets another instance start. It may be called again.
+		/// </summary>
+		public void ShutDownApplication()
+		{
+			CancelCurrentTask();
+			lock(taskLock)
+			{
+				if(shutDown)
+					return;
+				shutDown= true;
+				DataBase.Instance.ShutDownDataBase();
+				EnvironmentManager.Instance.closeEM();
+				EgatherManager.InvalidateEgather();
+				lock(instanceLock)
+				{
+					machineLock.Release();
+					instance= null;
+				}
+			}
+			logger.Info("The SDK was shut down");
+		}
+	}
+}
