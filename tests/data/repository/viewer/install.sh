@@ -1,0 +1,3 @@
+#!/bin/sh
+# Installs the document viewer: marks it installed.
+echo 2.0 > installed.flag
