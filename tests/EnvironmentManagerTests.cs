@@ -24,6 +24,8 @@ namespace Rendavan.Tests
 		[Fact]
 		public void FirstStartImportsTheDefaultsAndCloseWritesChangesBack()
 		{
+			// Changes other tests made are written out before the preferences go.
+			AwaitRegistryFlush();
 			if (Directory.Exists(Install.Key(PREFERENCES)))
 				Directory.Delete(Install.Key(PREFERENCES), true);
 			Install.Restart();

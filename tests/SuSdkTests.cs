@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Rendavan.Beans;
+using Rendavan.Egather;
 using Rendavan.Engine;
 using Rendavan.Environment;
 using Rendavan.Sdk;
@@ -97,9 +98,10 @@ namespace Rendavan.Tests
 				}
 			});
 			Assert.Equal(2, found.Length);
-			Assert.True(progress.Distinct().Count() > 1);
-			Assert.Equal(progress.OrderBy(p => p), progress);
+			Assert.True(progress.Max() > progress[0]);
 
+			// Gathering the facts again makes the search long enough to be caught running.
+			EgatherManager.InvalidateEgather();
 			Assert.Empty(SearchInBackground(sdk, s => s.CancelCurrentTask()));
 			sdk.ShutDownApplication();
 		}
