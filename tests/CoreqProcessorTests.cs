@@ -14,11 +14,6 @@ namespace Rendavan.Tests
 	[Collection("Installed")]
 	public class CoreqProcessorTests
 	{
-		static Update Load(string package)
-		{
-			return new Update(Path.Combine(Install.Data, "repository", package) + "\\" + package + ".xml");
-		}
-
 		/// <summary>
 		/// An empty database: the saved one is forgotten.
 		/// </summary>
@@ -38,7 +33,7 @@ namespace Rendavan.Tests
 		public void TheApplicableUpdatesComeInInstallOrderWithTheirSeveritiesAndArePickListed()
 		{
 			DataBase db = EmptyDataBase();
-			Update[] offered = { Load("installed"), Load("viewer"), Load("runtime"), Load("legacy") };
+			Update[] offered = { Install.Load("installed"), Install.Load("viewer"), Install.Load("runtime"), Install.Load("legacy") };
 			foreach (Update update in offered)
 			{
 				db.Add(update);
@@ -59,7 +54,7 @@ namespace Rendavan.Tests
 		public void TheDataBaseKeepsStatusesAcrossRestartsAndExpiresOldDeferrals()
 		{
 			DataBase db = EmptyDataBase();
-			Update runtime = Load("runtime"), viewer = Load("viewer");
+			Update runtime = Install.Load("runtime"), viewer = Install.Load("viewer");
 			db.Add(runtime);
 			db.Add(viewer);
 			runtime.DeferredDate = DateTime.Now.Ticks;
@@ -80,7 +75,7 @@ namespace Rendavan.Tests
 		{
 			string trace = Install.Folder + "logs/ApplicabilityRulesTrace.txt";
 			File.Delete(trace);
-			Update viewer = Load("viewer");
+			Update viewer = Install.Load("viewer");
 			string directory = System.Environment.CurrentDirectory;
 			EnvironmentManager.Instance.DebugEnable = "YES";
 			try

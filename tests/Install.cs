@@ -51,6 +51,14 @@ namespace Rendavan.Tests
 		}
 
 		/// <summary>
+		/// A package of the tests' repository, loaded as the search loads it.
+		/// </summary>
+		public static Rendavan.Beans.Update Load(string package)
+		{
+			return new Rendavan.Beans.Update(Path.Combine(Data, "repository", package) + "\\" + package + ".xml");
+		}
+
+		/// <summary>
 		/// The folder of a machine key in Mono's registry store.
 		/// </summary>
 		public static string Key(string path)

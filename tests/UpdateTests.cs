@@ -10,11 +10,6 @@ namespace Rendavan.Tests
 	[Collection("Installed")]
 	public class UpdateTests
 	{
-		static Update Load(string package)
-		{
-			return new Update(Path.Combine(Install.Data, "repository", package) + "\\" + package + ".xml");
-		}
-
 		static string[] Names(System.Collections.IList files)
 		{
 			return files.Cast<FileToDownloadBean>().Select(f => f.LocalPath).ToArray();
@@ -23,7 +18,7 @@ namespace Rendavan.Tests
 		[Fact]
 		public void ADescriptorGivesItsTitleFilesAndCommandInTheActiveLanguage()
 		{
-			Update viewer = Load("viewer");
+			Update viewer = Install.Load("viewer");
 			Assert.Equal("viewer.xml", viewer.FileName);
 			Assert.Equal("Document Viewer 2.0", viewer.Title);
 			Assert.Equal(new[] { viewer.LocalPath + "install.sh" }, Names(viewer.GetInstallerFiles()));
@@ -32,7 +27,7 @@ namespace Rendavan.Tests
 			Assert.Equal(new[] { viewer.LocalPath + "readme_en.txt" }, Names(viewer.GetReadmeFiles()));
 			Assert.Equal(new[] { viewer.LocalPath + "license_en.txt" }, Names(viewer.GetLicenseFiles()));
 			Assert.True(viewer.LicenseAvailable);
-			Assert.False(Load("runtime").LicenseAvailable);
+			Assert.False(Install.Load("runtime").LicenseAvailable);
 
 			InstallCommands commands = viewer.GetInstallCommands;
 			Assert.Equal(InstallType.CMD_LINE, commands.Type);
