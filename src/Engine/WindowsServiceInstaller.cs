@@ -71,6 +71,9 @@ namespace Rendavan.Engine
                     DIRECTORY_PARAM + directory +
                     INSTALL_TYPE_PARAM + type.ToString());
 				p.StartInfo.UseShellExecute = false;
+				// Mono splits the arguments as a shell would: backslashes are kept by doubling them.
+				if (Type.GetType("Mono.Runtime") != null)
+					p.StartInfo.Arguments = p.StartInfo.Arguments.Replace("\\", "\\\\");
 
 				logger.Info("File name path: " + p.StartInfo.FileName.ToString());
 				logger.Info("Arguments: " + p.StartInfo.Arguments.ToString());

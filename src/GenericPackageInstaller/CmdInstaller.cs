@@ -68,7 +68,7 @@ namespace Rendavan.GenericPackageInstaller
 
               logger.Logger.Log(Level.DEBUG, 
                                 String.Format("Update {0} is being install using Windows Service", update.Title));
-              output = WindowsServiceInstaller.ExecuteCommand(update.LocalPath, cmd, args);
+              output = Execute(update.LocalPath, cmd, args);
           }
           catch (Exception)
           {
@@ -90,6 +90,14 @@ namespace Rendavan.GenericPackageInstaller
                                                                                   output));
           return installationStatus;
           
+       }
+
+       /// <summary>
+       /// Runs the install command through the windows service.
+       /// </summary>
+       protected virtual int Execute(String directory, String command, String arguments)
+       {
+           return WindowsServiceInstaller.ExecuteCommand(directory, command, arguments);
        }
    }
 }

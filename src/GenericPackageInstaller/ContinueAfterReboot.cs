@@ -31,7 +31,7 @@ namespace Rendavan.GenericPackageInstaller
             
         }
         
-        private void WriteInRegistry()
+        internal void WriteInRegistry()
         {
             
             

@@ -28,6 +28,7 @@ namespace Rendavan.Sdk
 		private Semaphore machineLock;
 		private object taskLock= new object();
 		private Task currentTask;
+		private Task lastTask;
 		private bool cancelled;
 		private bool shutDown;
 		private string applicationId;
@@ -78,6 +79,7 @@ namespace Rendavan.Sdk
 			{
 				cancelled= false;
 				currentTask= task;
+				lastTask= task;
 				try
 				{
 					task.StartExecution();
@@ -115,6 +117,42 @@ namespace Rendavan.Sdk
 			return cancelled ? new Update[0] : Copies(task.Response);
 		}
 
+		/// <summary>
+		/// Downloads the installers of both lists, installs toInstall in its order and defers
+		/// toDefer; returns both, with their new statuses.
+		/// </summary>
+		public Update[] InstallUpdates(Update[] toInstall, Update[] toDefer)
+		{
+			InstallUpdatesTask task= new InstallUpdatesTask();
+			task.Request= new ArrayList(toInstall == null ? new Update[0] : toInstall);
+			task.Deferred= new ArrayList(toDefer == null ? new Update[0] : toDefer);
+			Run(task);
+			return Copies(task.Response);
+		}
+
+		/// <summary>
+		/// Installs updates whose installers were downloaded before, without downloading.
+		/// </summary>
+		public Update[] InstallDeferredUpdates(Update[] updates)
+		{
+			InstallUpdatesTask task= new InstallUpdatesTask();
+			task.InstallDeferred= true;
+			task.Request= new ArrayList(updates);
+			Run(task);
+			return Copies(task.Response);
+		}
+
+		/// <summary>
+		/// Downloads the readmes, or the licenses, of the updates into their package folders.
+		/// </summary>
+		public void DownloadDocuments(Update[] updates, bool readme)
+		{
+			DocsDownloadTask task= new DocsDownloadTask();
+			task.Readme= readme;
+			task.Request= new ArrayList(updates);
+			Run(task);
+		}
+
 		public Update[] GetUpdatesByStatus(UpdateStatus status)
 		{
 			return Copies(DataBase.Instance.GetUpdateWithStatus(status));
@@ -126,9 +164,12 @@ namespace Rendavan.Sdk
 			return task != null && task.Running;
 		}
 
+		/// <summary>
+		/// The progress of the running task, or of the last one when it has just ended.
+		/// </summary>
 		public TaskEvent getCurrentTaskProgress()
 		{
-			return currentTask.Progress;
+			return lastTask.Progress;
 		}
 
 		public void CancelCurrentTask()

@@ -1,8 +1,11 @@
 // Stand-in for RendavanCommandLauncher.exe, the launcher of the product's Windows service
 // "SUService": "RendavanCommandLauncher.exe /execute CMD /arguments ARGS /directory DIR /type TYPE".
-// COMMAND and SHELL run CMD with ARGS in DIR and exit with its exit code; INF and
-// INF_BY_COMPATIBLE_ID check that the INF file CMD lists the hardware id ARGS, and exit with 1 when
-// it does (installed), 0 when it does not. Windows paths (backslashes) are read as this system's.
+// COMMAND runs CMD with ARGS in DIR and exits with its exit code; SHELL does the same through
+// /bin/sh, the association of scripts here. INF and INF_BY_COMPATIBLE_ID stand for the driver
+// install: they exit with 1 (installed) when the INF file CMD lists the hardware id ARGS and the
+// machine has that device, 0 otherwise. The machine's devices are the hardware ids listed in
+// devices.txt beside this program, one a line ('#' starts a comment). Windows paths (backslashes)
+// are read as this system's.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -25,12 +28,17 @@ class RendavanCommandLauncher
 		if(File.Exists(Path.Combine(directory, command)))
 			command= Path.Combine(directory, command);
 		if(m.Groups[4].Value.StartsWith("INF"))
-			return File.ReadAllText(command).IndexOf(arguments, StringComparison.OrdinalIgnoreCase) >= 0 ? 1 : 0;
+		{
+			string devices= Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices.txt");
+			bool present= File.Exists(devices) && Array.Exists(File.ReadAllLines(devices), line => string.Equals(line.Split('#')[0].Trim(), arguments, StringComparison.OrdinalIgnoreCase));
+			return present && File.ReadAllText(command).IndexOf(arguments, StringComparison.OrdinalIgnoreCase) >= 0 ? 1 : 0;
+		}
 
 		// Mono splits the arguments as a shell would, so their backslashes are kept by doubling them.
-		ProcessStartInfo start= new ProcessStartInfo(command, arguments.Replace(@"\", @"\\"));
+		arguments= arguments.Replace(@"\", @"\\");
+		ProcessStartInfo start= m.Groups[4].Value == "SHELL" ? new ProcessStartInfo("/bin/sh", "\"" + command + "\" " + arguments) : new ProcessStartInfo(command, arguments);
 		start.WorkingDirectory= directory;
-		start.UseShellExecute= m.Groups[4].Value == "SHELL";
+		start.UseShellExecute= false;
 		Process process= Process.Start(start);
 		process.WaitForExit();
 		return process.ExitCode;

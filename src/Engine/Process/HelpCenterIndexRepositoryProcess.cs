@@ -19,12 +19,12 @@ namespace Rendavan.Engine.Process
 		{
 			EnvironmentManager em= EnvironmentManager.Instance;
 			string repository= em.LocalRepositoryLocation.TrimEnd('\\', '/') + "\\";
-			for(int attempt= 1; ; attempt++)
+			string index= null;
+			for(int attempt= 1; index == null; attempt++)
 			{
 				try
 				{
-					AddCandidates(File.ReadAllText(repository + INDEX), repository, "\\");
-					return;
+					index= File.ReadAllText(repository + INDEX);
 				}
 				catch(IOException e)
 				{
@@ -34,6 +34,7 @@ namespace Rendavan.Engine.Process
 					Thread.Sleep(1000);
 				}
 			}
+			AddCandidates(index, repository, "\\");
 		}
 
 		protected override long Size(string descriptor)
