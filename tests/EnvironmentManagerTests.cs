@@ -28,6 +28,8 @@ namespace Rendavan.Tests
 			AwaitRegistryFlush();
 			if (Directory.Exists(Install.Key(PREFERENCES)))
 				Directory.Delete(Install.Key(PREFERENCES), true);
+			// The Common Scheduler's area, which ending an SDK writes, goes too.
+			Registry.LocalMachine.DeleteSubKeyTree(@"Software\Evritra\Scheduler", false);
 			Install.Restart();
 
 			EnvironmentManager em = EnvironmentManager.Instance;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Threading;
 using Rendavan.Beans;
+using Rendavan.Commonscheduler;
 using Rendavan.Egather;
 using Rendavan.Engine;
 using Rendavan.Engine.Task;
@@ -9,6 +10,7 @@ using Rendavan.Environment;
 using Rendavan.Sdk.Event;
 using Rendavan.Sdk.Exceptions;
 using Rendavan.Util.Log;
+using Telrevex.Commonscheduler;
 
 namespace Rendavan.Sdk
 {
@@ -183,7 +185,7 @@ namespace Rendavan.Sdk
 		}
 
 		/// <summary>
-		/// Cancels the running task, saves the database and the settings, forgets the gathered
+		/// Cancels the running task, saves the database, the scheduled task and the settings, forgets the gathered
 		/// facts and lets another instance start. It may be called again.
 		/// </summary>
 		public void ShutDownApplication()
@@ -195,6 +197,14 @@ namespace Rendavan.Sdk
 					return;
 				shutDown= true;
 				DataBase.Instance.ShutDownDataBase();
+				try
+				{
+					SchedulerManager.Instance.SaveFirst();
+				}
+				catch(SchedulerException e)
+				{
+					logger.Severe("The scheduler settings are invalid; the scheduled task was not registered", e);
+				}
 				EnvironmentManager.Instance.closeEM();
 				EgatherManager.InvalidateEgather();
 				lock(instanceLock)
