@@ -18,9 +18,10 @@ namespace Rendavan.Tests
 		static readonly string Run = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
 
 		/// <summary>
-		/// Searches the tests' install packages with an empty database and session folder.
+		/// Searches the tests' install packages with an empty database and session folder, in the
+		/// local repository or as the given repository mode sets.
 		/// </summary>
-		static Update[] Search(out SuSdk sdk)
+		internal static Update[] Search(out SuSdk sdk, Action<EnvironmentManager> mode = null)
 		{
 			SuSdk.Instance.ShutDownApplication();
 			File.Delete(Install.Folder + "session/updates.ser");
@@ -28,11 +29,12 @@ namespace Rendavan.Tests
 				Directory.Delete(Session, true);
 			EnvironmentManager.Instance.RepositoryMode = "LOCAL";
 			EnvironmentManager.Instance.LocalRepositoryLocation = Path.Combine(Install.Data, "installs");
+			mode?.Invoke(EnvironmentManager.Instance);
 			sdk = SuSdk.Instance;
 			return sdk.GetApplicableUpdates();
 		}
 
-		static Update[] Pick(Update[] updates, params string[] ids)
+		internal static Update[] Pick(Update[] updates, params string[] ids)
 		{
 			return ids.Select(id => updates.Single(u => u.Id == id)).ToArray();
 		}

@@ -5,6 +5,7 @@ using System.Threading;
 using Rendavan.Environment;
 using Rendavan.Sdk.Event;
 using Rendavan.Util.Log;
+using Telrevex.ConnectionSettings;
 
 namespace Rendavan.Engine.Process
 {
@@ -66,11 +67,13 @@ namespace Rendavan.Engine.Process
 		}
 
 		/// <summary>
-		/// Reads url from the update server, trying up to retryLimit times, retryWaitTime seconds
-		/// apart.
+		/// Reads url from the update server, with the credentials the connection settings give
+		/// for it, in blocks of blockSize bytes, each counted to fetched (when given); trying up to
+		/// retryLimit times, retryWaitTime seconds apart.
 		/// </summary>
-		protected static byte[] Fetch(string url, string retryLimit, string retryWaitTime)
+		protected static byte[] Fetch(string url, string blockSize, string retryLimit, string retryWaitTime, Action<long> fetched)
 		{
+			ConnectionSettingsBean login= new Rendavan.ConnectionSettings.ConnectionSettings().GetConnectionForURL(url);
 			for(int attempt= 1; ; attempt++)
 			{
 				try
@@ -78,7 +81,20 @@ namespace Rendavan.Engine.Process
 					using(WebClient client= new WebClient())
 					{
 						client.Headers[HttpRequestHeader.UserAgent]= EnvironmentManager.Instance.HTTPCustomHeader;
-						return client.DownloadData(url);
+						if(!string.IsNullOrEmpty(login.User))
+							client.Credentials= new NetworkCredential(login.User, login.Password);
+						using(Stream input= client.OpenRead(url))
+						{
+							MemoryStream content= new MemoryStream();
+							byte[] block= new byte[Math.Max(1, ToInt(blockSize, 32768))];
+							for(int read; (read= input.Read(block, 0, block.Length)) > 0; )
+							{
+								content.Write(block, 0, read);
+								if(fetched != null)
+									fetched(read);
+							}
+							return content.ToArray();
+						}
 					}
 				}
 				catch(WebException e)

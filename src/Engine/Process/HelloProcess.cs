@@ -4,6 +4,7 @@ using Rendavan.Beans;
 using Rendavan.Egather;
 using Rendavan.Environment;
 using Rendavan.Sdk.Event;
+using Telrevex;
 
 namespace Rendavan.Engine.Process
 {
@@ -47,9 +48,9 @@ namespace Rendavan.Engine.Process
 			{
 				try
 				{
-					em.HelloClientLevel= Encoding.UTF8.GetString(Fetch(em.HTTPSHelloServerName, em.HTTPSHelloRetryLimit, em.HTTPSHelloRetryWaitTime)).Trim();
+					em.HelloClientLevel= Encoding.UTF8.GetString(Fetch(em.HTTPSHelloServerName, em.HTTPSHelloBlockSize, em.HTTPSHelloRetryLimit, em.HTTPSHelloRetryWaitTime, null)).Trim();
 				}
-				catch(Exception e)
+				catch(Exception e) when (!(e is ConnectException))
 				{
 					throw new HelloProcessException("The update server " + em.HTTPSHelloServerName + " did not answer", e);
 				}

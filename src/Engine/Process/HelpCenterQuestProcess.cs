@@ -20,7 +20,7 @@ namespace Rendavan.Engine.Process
 			EnvironmentManager em= EnvironmentManager.Instance;
 			string query= em.SelectionServer + "?mtm=" + Uri.EscapeDataString(em.MTM ?? "") + "&os=" + Uri.EscapeDataString(em.QOS ?? "")
 				+ "&lang=" + Uri.EscapeDataString(em.QOSLang ?? "");
-			AddCandidates(Encoding.UTF8.GetString(Fetch(query, em.HTTPSPackageRetryLimit, em.HTTPSPackageRetryWaitTime)), em.HTTPSPackageServerName, "/");
+			AddCandidates(Encoding.UTF8.GetString(Fetch(query, em.HTTPSPackageBlockSize, em.HTTPSPackageRetryLimit, em.HTTPSPackageRetryWaitTime, null)), em.HTTPSPackageServerName, "/");
 			if(session.UpdateResponse.Count == 0)
 				throw new NoResultsFoundException("The update server offers no packages for this machine");
 		}

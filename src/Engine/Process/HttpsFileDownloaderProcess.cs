@@ -5,7 +5,7 @@ using Telrevex.FileDownloader;
 namespace Rendavan.Engine.Process
 {
 	/// <summary>
-	/// Fetches the files from the update server, with the HTTPSPackage retry settings.
+	/// Fetches the files from the update server, with the HTTPSPackage block and retry settings.
 	/// </summary>
 	public class HttpsFileDownloaderProcess : FileDownloaderProcess
 	{
@@ -16,9 +16,7 @@ namespace Rendavan.Engine.Process
 		protected override void Copy(FileToDownloadBean file)
 		{
 			EnvironmentManager em= EnvironmentManager.Instance;
-			byte[] content= Fetch(file.ServerPath, em.HTTPSPackageRetryLimit, em.HTTPSPackageRetryWaitTime);
-			File.WriteAllBytes(file.LocalPath, content);
-			Fetched(content.Length);
+			File.WriteAllBytes(file.LocalPath, Fetch(file.ServerPath, em.HTTPSPackageBlockSize, em.HTTPSPackageRetryLimit, em.HTTPSPackageRetryWaitTime, Fetched));
 		}
 	}
 }

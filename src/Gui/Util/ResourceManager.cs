@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Windows.Forms;
 using Rendavan.Environment;
 using Rendavan.Nls;
 
@@ -18,6 +19,7 @@ namespace Rendavan.Gui.Util
 		private static Image plus= new Bitmap(9, 9);
 		private static Image extra= new Bitmap(24, 12);
 		private static Image extraPadded= new Bitmap(24, 14);
+		private static Form mainFrame;
 
 		/// <summary>
 		/// The translated text of the key, with {0}, {1}... filled from args; the key itself when
@@ -44,6 +46,15 @@ namespace Rendavan.Gui.Util
 					return "";
 				}
 			}
+		}
+
+		/// <summary>
+		/// The main window; null until the window is created.
+		/// </summary>
+		public static Form MainFrame
+		{
+			get{return mainFrame;}
+			set{mainFrame= value;}
 		}
 
 		public static Icon Icon

@@ -1,0 +1,10 @@
+namespace Telrevex.ConnectionSettings
+{
+	/// <summary>
+	/// Gives the credentials to connect to a URL with.
+	/// </summary>
+	public interface IConnectionSettings
+	{
+		ConnectionSettingsBean GetConnectionForURL(string url);
+	}
+}
