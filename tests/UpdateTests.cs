@@ -30,7 +30,7 @@ namespace Rendavan.Tests
 			Assert.False(Install.Load("runtime").LicenseAvailable);
 
 			InstallCommands commands = viewer.GetInstallCommands;
-			Assert.Equal(InstallType.CMD_LINE, commands.Type);
+			Assert.Equal(InstallType.SHELL, commands.Type);
 			Assert.Equal("install.sh", commands.InstallCommand);
 			Assert.Equal(0, commands.RC);
 		}

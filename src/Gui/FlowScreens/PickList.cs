@@ -503,7 +503,7 @@ namespace Rendavan.Gui.FlowScreens {
 				updatelist.AddRange(tab3.UpdatesList);
 				foreach (UpdatePanel up in updatelist)
 					if (up.ValidUpdate)
-						updatehash.Add(up.Update.Id, up);
+						updatehash[up.Update.Id] = up;
 
 				corequired = new Hashtable();
 				CalculateDiskSpaceNeeded();
@@ -587,7 +587,7 @@ namespace Rendavan.Gui.FlowScreens {
 			updatelist.AddRange(tab3.UpdatesList);
 			foreach (UpdatePanel tup in updatelist)
 				if (tup.ValidUpdate)
-					updatehash.Add(tup.Update.Id, tup);
+					updatehash[tup.Update.Id] = tup;
 
 			corequired = new Hashtable();
 			// Collects every update that names this one as a co-requisite, directly or through a
@@ -621,8 +621,10 @@ namespace Rendavan.Gui.FlowScreens {
 		private void RemoveDependentPackages() {
 			foreach (string id in corequired.Values) {
 				// Ids come from updatehash, which only holds valid updates; a dependent that is
-				// not valid gives null here and the property access on it throws.
+				// not valid is not in the list to remove.
 				UpdatePanel up = (UpdatePanel)updatehash[id];
+				if (up == null)
+					continue;
 				// Extra updates have no case, so dependents on the extras tab are not removed;
 				// tab4 is also never scanned for dependents.
 				switch (up.Update.Package.Severity.Type) {

@@ -351,11 +351,10 @@ namespace Rendavan.Gui.Util
 			while (!processfinished)
 			{
 				/*
-				 * The previous call, depends on this thread readiness.
-				 * For this purpose, GUI should repeat the call until the task is started already, 
-				 * otherwise current thread abruptly dies.
+				 * A task that ended before its progress was read once still gives its last
+				 * progress, so the progress shown is never missing.
 				 */
-				if ( controller.Sdk.IsTaskRunning() )
+				if ( controller.Sdk.IsTaskRunning() || ev == null )
 				{
 					ev = controller.Sdk.getCurrentTaskProgress();
 					//Check to see if MultipleStepBar needs to be updated
@@ -550,11 +549,10 @@ namespace Rendavan.Gui.Util
 			while (this.processfinished!=true)
 			{
 				/*
-				 * The previous call, depends on this thread readiness.
-				 * For this purpose, GUI should repeat the call until the task is started already, 
-				 * otherwise current thread abruptly dies.
+				 * A task that ended before its progress was read once still gives its last
+				 * progress, so the progress shown is never missing.
 				 */
-				if ( controller.Sdk.IsTaskRunning() )
+				if ( controller.Sdk.IsTaskRunning() || ev == null )
 				{
 					ev = controller.Sdk.getCurrentTaskProgress();
 					//Check to see if MultipleStepBar needs to be updated
@@ -698,19 +696,19 @@ namespace Rendavan.Gui.Util
 		
 			TaskEvent ev = null;
 
-			//Loop until the file list is downloaded and the progress is completed
+			//Loop until the task runs; this reporter is never aborted, so the wait also ends when
+			//the install has ended before it was seen running
 			do
 			{
-			}while (!controller.Sdk.IsTaskRunning());
+			}while (!controller.Sdk.IsTaskRunning() && startThread.IsAlive);
 
 			while (!processfinished)
 			{
 				/*
-				 * The previous call, depends on this thread readiness.
-				 * For this purpose, GUI should repeat the call until the task is started already, 
-				 * otherwise current thread abruptly dies.
+				 * A task that ended before its progress was read once still gives its last
+				 * progress, so the progress shown is never missing.
 				 */
-				if ( controller.Sdk.IsTaskRunning() )
+				if ( controller.Sdk.IsTaskRunning() || ev == null )
 				{
 					ev = controller.Sdk.getCurrentTaskProgress();
 					//Check to see if MultipleStepBar needs to be updated
