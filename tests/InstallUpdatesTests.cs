@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Rendavan.Beans;
@@ -116,7 +117,8 @@ namespace Rendavan.Tests
 			Thread.Sleep(3500);
 			Assert.Contains("Rendavan.exe CONTINUEINSTALL", File.ReadAllText(Install.Key(Run) + "/values.xml"));
 
-			new ContinueAfterReboot().StartAfterReboot(new[] { "CONTINUEINSTALL" });
+			// The Run entry starts the program so.
+			Process.Start(new ProcessStartInfo(Install.Folder + "Rendavan.exe", "CONTINUEINSTALL") { UseShellExecute = false }).WaitForExit();
 			Assert.True(File.Exists(Session + "good.flag"));
 			Assert.Equal("INSTALL_SUCCESSFUL", Status(SuSdk.Instance, "good"));
 			SuSdk.Instance.ShutDownApplication();
@@ -128,10 +130,18 @@ namespace Rendavan.Tests
 		public void AnInfPackageInstallsOnlyForADeviceOfThisMachine()
 		{
 			Update[] updates = Search(out SuSdk sdk);
-			File.WriteAllText(Install.Folder + "devices.txt", "USB\\VID_7E57&PID_0002\n");
-			Assert.Equal(UpdateStatus.INSTALL_FAILED, sdk.InstallUpdates(Pick(updates, "driver"), null)[0].Status);
-			File.WriteAllText(Install.Folder + "devices.txt", "# scanner\nUSB\\VID_7E57&PID_0001\n");
-			Assert.Equal(UpdateStatus.INSTALL_SUCCESSFUL, sdk.InstallUpdates(Pick(updates, "driver"), null)[0].Status);
+			string devices = File.ReadAllText(Install.Folder + "devices.txt");
+			try
+			{
+				File.WriteAllText(Install.Folder + "devices.txt", "USB\\VID_7E57&PID_0002\n");
+				Assert.Equal(UpdateStatus.INSTALL_FAILED, sdk.InstallUpdates(Pick(updates, "driver"), null)[0].Status);
+				File.WriteAllText(Install.Folder + "devices.txt", "# scanner\nUSB\\VID_7E57&PID_0001\n");
+				Assert.Equal(UpdateStatus.INSTALL_SUCCESSFUL, sdk.InstallUpdates(Pick(updates, "driver"), null)[0].Status);
+			}
+			finally
+			{
+				File.WriteAllText(Install.Folder + "devices.txt", devices);
+			}
 			sdk.ShutDownApplication();
 		}
 

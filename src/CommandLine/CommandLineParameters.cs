@@ -13,6 +13,7 @@ using Rendavan.Beans;
 using Rendavan.Coreq;
 using Rendavan.Engine.Process;
 using Rendavan.Environment;
+using Rendavan.GenericPackageInstaller;
 using Rendavan.Gui;
 using Rendavan.Gui.FlowScreens;
 using Rendavan.Gui.Util;
@@ -127,6 +128,8 @@ namespace Rendavan.CommandLine
         /// </summary>
         /// 
         private const string SCHEDULER = "-scheduler";
+        private const string COMMAND_LINE = "/CM";
+        private const string CONTINUE_INSTALL = "CONTINUEINSTALL";
         /// <summary>
         /// summary
         /// </summary>
@@ -802,10 +805,16 @@ namespace Rendavan.CommandLine
         [STAThread]        
         public static int Main(string[] args) 
         {
-          // The incoming arguments are replaced, so every run searches recommended updates and
-          // lists them; the two nulls make the length 6, so the optional-argument branch runs but
-          // neither flag is matched.
-          args = new string[]{SEARCH,"r",ACTION, "list", null, null};
+            // The arguments are kept for a restart and for the header the update server is sent.
+            EnvironmentManager.Instance.LastLaunchedArgs = String.Join(" ", args);
+            if (args.Length == 1 && StringUtilities.Compare(args[0], CONTINUE_INSTALL, true))
+            {
+                new ContinueAfterReboot().StartAfterReboot(args);
+                return 0;
+            }
+            // "/CM" comes before the arguments in the form the scheduler registers.
+            if (args.Length > 0 && StringUtilities.Compare(args[0], COMMAND_LINE, true))
+                args = new List<string>(args).GetRange(1, args.Length - 1).ToArray();
             CommandLineParameters cmd = new CommandLineParameters();
             cmd.StartCommanLineParameters(args);
             return 0;
