@@ -46,6 +46,7 @@ namespace Rendavan.Tests
 			em.HTTPSHelloServerName = url + "hello";
 			em.SelectionServer = url + "quest";
 			em.HTTPSPackageServerName = url;
+			em.HTTPSPackageRetryWaitTime = "0";
 			Type settings = typeof(Rendavan.ConnectionSettings.ConnectionSettings);
 			settings.GetField("connectionList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Hashtable());
 			settings.GetField("user", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, em.User);

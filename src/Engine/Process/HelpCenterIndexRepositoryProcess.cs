@@ -39,7 +39,8 @@ namespace Rendavan.Engine.Process
 
 		protected override long Size(string descriptor)
 		{
-			return new FileInfo(descriptor).Length;
+			// A missing descriptor has no size; its download then leaves it out.
+			return File.Exists(descriptor) ? new FileInfo(descriptor).Length : 0;
 		}
 	}
 }
