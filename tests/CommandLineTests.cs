@@ -17,7 +17,7 @@ namespace Rendavan.Tests
 	[Collection("Installed")]
 	public class CommandLineTests
 	{
-		static string[] Run(string arguments)
+		static string[] Run(string arguments, string repository = null)
 		{
 			SuSdk.Instance.ShutDownApplication();
 			File.Delete(Install.Folder + "session/updates.ser");
@@ -26,7 +26,7 @@ namespace Rendavan.Tests
 			EnvironmentManager.Instance.IgnoreLocalLicense = "YES";
 			CommandLineParameters cmd = new CommandLineParameters();
 			MethodInfo[] steps = typeof(CommandLineParameters).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic);
-			string[] args = (arguments + " -repository " + Path.Combine(Install.Data, "installs")).Split(' ');
+			string[] args = (arguments + " -repository " + (repository ?? Path.Combine(Install.Data, "installs"))).Split(' ');
 			Assert.True((bool)steps.Single(m => m.Name == "ValidateArguments").Invoke(cmd, new object[] { args }));
 			string action = args[3] == "DOWNLOAD" ? "DownloadUpdates" : args[3] == "INSTALL" ? "DownloadAndInstallUpdates" : null;
 			foreach (string step in new[] { "SearchForUpdates", "FilterUpdates", action }.Where(s => s != null))
@@ -57,6 +57,20 @@ namespace Rendavan.Tests
 		public void AnInstallTakesOnlyTheUpdatesThatNeedNoReboot()
 		{
 			Assert.Equal(new[] { "bad INSTALL_FAILED", "driver INSTALL_FAILED", "good INSTALL_SUCCESSFUL" }, Run("-search R -action INSTALL -scheduler"));
+		}
+
+		[Fact]
+		public void ADownloadOrInstallThatFailsLeavesNoUpdatesToReport()
+		{
+			// The repository lacks the installer the packages name.
+			string source = Path.Combine(Install.Data, "installs"), broken = Path.Combine(Path.GetTempPath(), "rendavan-broken");
+			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith("install.sh")))
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(broken + file.Substring(source.Length)));
+				File.Copy(file, broken + file.Substring(source.Length), true);
+			}
+			Assert.Empty(Run("-search R -action DOWNLOAD -scheduler", broken));
+			Assert.Empty(Run("-search R -action INSTALL -scheduler", broken));
 		}
 	}
 }

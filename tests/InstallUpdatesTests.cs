@@ -81,6 +81,30 @@ namespace Rendavan.Tests
 			sdk.ShutDownApplication();
 		}
 
+		/// <summary>
+		/// Installs, as the installer its type chooses, a CMD_LINE package written from its extract
+		/// command and command lines.
+		/// </summary>
+		static bool InstallPackage(string extract, string cmdline)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "rendavan-package");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "x.xml"), "<?xml version=\"1.0\"?><Package id=\"x\" name=\"X\" version=\"1.0\" PCDDescriptorVersion=\"230\">"
+				+ "<Title default=\"EN\"><Desc id=\"EN\">X</Desc></Title><Severity type=\"RECOMMENDED\"/>" + extract
+				+ "<Install type=\"CMD_LINE\" rc=\"0\" default=\"EN\">" + cmdline + "</Install><Files/><DetectInstall/><Dependencies/></Package>");
+			return GenericPackageInstallerFactory.GetInstaller(new Update(folder + "\\x.xml")).InstallUpdate();
+		}
+
+		[Fact]
+		public void AFailedExtractionOrNoCommandForTheLanguageFailsTheInstall()
+		{
+			const string command = "<Cmdline id=\"EN\">/bin/true</Cmdline>";
+			Assert.True(InstallPackage("", command));
+			Assert.False(InstallPackage("<ExtractCommand>/bin/false</ExtractCommand>", command));
+			Assert.False(InstallPackage("<ExtractCommand>missing.exe -x</ExtractCommand>", command));
+			Assert.False(InstallPackage("", "<Cmdline id=\"DE\">/bin/true</Cmdline>"));
+		}
+
 		[Fact]
 		public void DeferredUpdatesExpireAfterTheirTimeSpan()
 		{

@@ -24,7 +24,7 @@ namespace Rendavan.Beans {
 			bool result = false;
 			if (obj  is CoreqID) {
 				CoreqID toCompare = (CoreqID) obj;
-				result = toCompare.PackageId.Equals(this.PackageId) && toCompare.PackageVersion.Equals(this.PackageVersion);
+				result = String.Equals(toCompare.PackageId, this.PackageId) && String.Equals(toCompare.PackageVersion, this.PackageVersion);
 			}
 
 			return result;

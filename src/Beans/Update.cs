@@ -70,7 +70,7 @@ namespace Rendavan.Beans {
 			Package = packageProcessor.Package;
 
 			LocalPath = path.Substring(0, path.LastIndexOf("\\")+1);
-			FileName = path.Substring(path.LastIndexOf("\\")+1, (path.Length - (path.Substring(0, path.LastIndexOf("\\"))).Length)-1);
+			FileName = path.Substring(path.LastIndexOf("\\")+1);
 		}
 
 		public IList GetXmlDescriptorFile() {

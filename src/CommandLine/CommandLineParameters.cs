@@ -414,9 +414,10 @@ namespace Rendavan.CommandLine
           }
           catch(Exception e)
           {
-            // Errors are only logged; updates keeps its filtered value, so the balloon still
-            // reports the action.
+            // A failed action leaves no updates, so the balloon does not report the action as
+            // done.
             rendavanLogger.Severe("Error on download updates process", e);
+            updates = new Rendavan.Beans.Update[0];
           }
         }
     
@@ -443,6 +444,7 @@ namespace Rendavan.CommandLine
           catch(Exception e)
           {
             rendavanLogger.Severe("Error on download updates process", e);
+            updates = new Rendavan.Beans.Update[0];
           }
         }
         /// <summary>

@@ -47,8 +47,8 @@ namespace Rendavan.GenericPackageInstaller
 
            try
            {
-              // Any exception inside leaves output at int.MinValue, which is then compared with
-              // the expected code.
+              // Any exception after the commands are read leaves output at int.MinValue, which
+              // is then compared with the expected code.
               installationCommands = update.GetInstallCommands;
 
               if (installationCommands.UserContext && !isAdiminstrator)
@@ -74,14 +74,15 @@ namespace Rendavan.GenericPackageInstaller
           {
              logger.Logger.Log(Level.WARNING, 
                                String.Format("An error ocurred trying to install {0} update", update.Title));
+             if (installationCommands == null)
+                return false;
           }
           finally
           {
              progress = 100;
           }
 
-          // Success is an exact match with the package's expected return code; if
-          // GetInstallCommands threw, installationCommands is null and this line throws.
+          // Success is an exact match with the package's expected return code.
           installationStatus = (output == installationCommands.RC)?true:false;
 
           logger.Logger.Log(Level.DEBUG, 

@@ -112,8 +112,8 @@ namespace Rendavan.GenericPackageInstaller
               try
               {
                  GetCmdArgs(extractCommand, ref cmd, ref args);
-                 // Throwing here only reaches the catch below, so a missing extractor is logged
-                 // but never stops the install.
+                 // A missing extractor, or one that exits with an error, stops the install: the
+                 // catch below passes the failure on to the installer.
                  if (!FileExist(cmd))
                  {
                     logger.Logger.Log(Level.WARNING,  
@@ -121,17 +121,19 @@ namespace Rendavan.GenericPackageInstaller
                     throw new FileNotFoundException("File not found");
                  }
 
-                 WindowsServiceInstaller.ExecuteCommand(update.LocalPath, cmd, args);
+                 if (WindowsServiceInstaller.ExecuteCommand(update.LocalPath, cmd, args) != 0)
+                    throw new ExtractCommandExecutionExeption(String.Format("{0} failed", extractCommand));
                  logger.Logger.Log(Level.DEBUG, 
                                    String.Format("{0} Extract command was executed sucessfully in {1} update", 
                                                  extractCommand, 
                                                  update.Title));
               }
-              catch (Exception)
+              catch (Exception e)
               {
                  logger.Logger.Log(Level.ERROR, 
                                    String.Format("An error ocurred extracting {0} command", 
                                                  extractCommand));
+                 throw new ExtractCommandExecutionExeption(extractCommand, e);
               }
            }
         }

@@ -162,6 +162,7 @@ namespace Rendavan.Engine.Task
             }
             catch (Exception e)
             {
+                running = false;
                 if (this.CurrentProcess == null)
                     rendavanLogger.Logger.Log (
                         Telrevex.Util.Log.Level.FATAL,
@@ -229,7 +230,7 @@ namespace Rendavan.Engine.Task
 				rendavanLogger.Info("The process " + this.CurrentProcess.processName + "has been finished.");
 			}
 			// Set the result for the task
-			this.Response = new ArrayList(this.CurrentProcess.session.UpdateResponse);
+			this.Response = new ArrayList(session.UpdateResponse);
 			
 
 
