@@ -57,6 +57,51 @@ namespace Rendavan.Tests
 		}
 
 		[Fact]
+		public void PreferencesThatTheDefaultsCannotRepairEndTheStart()
+		{
+			Install.Restart();
+			EnvironmentManager.Instance.closeEM();
+			Registry.LocalMachine.OpenSubKey(PREFERENCES + @"\UserSettings\General", true).DeleteValue("AskBeforeClosing");
+			AwaitRegistryFlush();
+			string defaults = Install.Folder + "default/default.reg";
+			File.Move(defaults, defaults + ".hidden");
+			try
+			{
+				Install.Restart();
+				System.Threading.Tasks.Task<EnvironmentManager> start = System.Threading.Tasks.Task.Run(() => EnvironmentManager.Instance);
+				Assert.IsType<EnvManRebootException>(Record.Exception(() => start.Wait(30000))?.InnerException);
+			}
+			finally
+			{
+				File.Move(defaults + ".hidden", defaults);
+			}
+
+			// The next start imports the defaults again.
+			Install.Restart();
+			Assert.Equal("YES", EnvironmentManager.Instance.AskBeforeClosing);
+		}
+
+		[Fact]
+		public void EachSettingsObjectReadsItsOwnKeyAndTheVendorLeavesTheSchedulerPath()
+		{
+			Install.Restart();
+			EnvironmentManager em = EnvironmentManager.Instance;
+			const string product = @"Software\Evritra\System Update";
+			RUserSettings user = new RUserSettings(@"\Preferences", product, "HKEY_LOCAL_MACHINE");
+			RUCSettings uc = new RUCSettings(@"\Preferences", product, "HKEY_LOCAL_MACHINE");
+			new RUserSettings(@"\Elsewhere", product, "HKEY_LOCAL_MACHINE");
+			new RUCSettings(@"\Elsewhere", product, "HKEY_LOCAL_MACHINE");
+			Assert.Equal("3", user.UNCMaxAttempts);
+			Assert.Equal("32768", uc.LocalRepositoryBlockSize);
+
+			// A vendor that is not stored is looked up again.
+			string path = em.Path;
+			Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\System Update", true).DeleteValue("Vendor", false);
+			Assert.Equal("UNDEFINED", em.Vendor);
+			Assert.Equal(path, em.Path);
+		}
+
+		[Fact]
 		public void APolicyWinsOverThePreferenceAndIsNotWrittenBack()
 		{
 			Install.Restart();

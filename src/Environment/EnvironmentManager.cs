@@ -157,6 +157,7 @@ namespace Rendavan.Environment
 				regFilesProcessor(runonceFile, true);
 				
 			int i= 0;
+			bool defaultsImported= false;
 
 			
 			for(i= 0; i < Level; i++)
@@ -170,7 +171,12 @@ namespace Rendavan.Environment
 				{
 					if((regroot[i] == root) && (level[i] == @"Software\Evritra\System Update") && (type[i] == @"\Preferences"))
 					{
+						// The defaults are imported once; preferences that still cannot be read
+						// go to the recovery below.
+						if(defaultsImported)
+							throw;
 						regFilesProcessor(EnvironmentManager.InstallDirectory + @"default\default.reg", false);
+						defaultsImported= true;
 						i= -1;
 					}
 				}
@@ -358,7 +364,7 @@ namespace Rendavan.Environment
 				{
 					string vendor= "";
 				
-					path= EnvironmentManager.InstallDirectory + "TvtBiosCheck.exe";
+					string path= EnvironmentManager.InstallDirectory + "TvtBiosCheck.exe";
 				
 					int success=Rendavan.Engine.WindowsServiceInstaller.ExecuteShell(EnvironmentManager.InstallDirectory, "TvtBiosCheck.exe", "/CopyrightString");
 					if(success==0)

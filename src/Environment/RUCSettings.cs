@@ -6,7 +6,7 @@ namespace Rendavan.Environment
 	/// </summary>
 	public class RUCSettings: Settings , UCInterface
 	{
-		static string type ="";
+		string type ="";
         private string PRODUCT_KEY;
         private string ROOT;
 

@@ -6,7 +6,7 @@ namespace Rendavan.Environment
 	/// </summary>
 	public class RUserSettings: Settings , UserInterface
 	{
-		static string type ="";
+		string type ="";
         private string PRODUCT_KEY;
         private string ROOT;
 
