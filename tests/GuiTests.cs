@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Rendavan.Beans;
 using Rendavan.Environment;
 using Rendavan.Gui;
 using Rendavan.Gui.CustomComponents;
+using Rendavan.Gui.FlowScreens;
 using Rendavan.Gui.Util;
 using Rendavan.Sdk;
 using Xunit;
@@ -56,6 +58,31 @@ namespace Rendavan.Tests
 			Tab again = new Tab();
 			again.AddUpdate(tab.UpdateDetails[0]);
 			Assert.Equal(1, again.UpdatesCheckedCount);
+
+			// Rows made without details, as a designer makes them, can be built.
+			new UpdatePanel().Dispose();
+			new ReviewUpdate().Dispose();
+		}
+
+		[Fact]
+		public void HidingAnUpdateHidesTheValidUpdatesThatNeedIt()
+		{
+			foreach (UpdateStatus viewerStatus in new[] { UpdateStatus.PICK_LIST, UpdateStatus.EXPIRED })
+			{
+				Update[] found = Found();
+				found[1].Status = viewerStatus;
+				PickList list = new PickList(found, new EventHandler[] { delegate { }, delegate { }, delegate { } }, PickList.PickListMode.NORMAL);
+				list.SetActions(new EventHandler[] { delegate { }, delegate { }, delegate { } });
+				Assert.NotEqual(IntPtr.Zero, list.Handle);
+				Tab tab = (Tab)typeof(PickList).GetField("tab1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+				UpdatePanel[] rows = tab.UpdatesList.Cast<UpdatePanel>().ToArray();
+				Control hide = (Control)typeof(UpdatePanel).GetField("hide", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rows[0]);
+
+				typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hide, new object[] { EventArgs.Empty });
+				Assert.Equal(UpdateDetails.ReviewType.HIDDEN, rows[0].UpdateDetails.Type);
+				// The viewer needs the runtime; an expired one stays listed.
+				Assert.Equal(viewerStatus == UpdateStatus.EXPIRED, tab.UpdatesList.Cast<UpdatePanel>().Contains(rows[1]));
+			}
 		}
 
 		static Update[][] Licensed(Update[] install, Update[] defer, Update[] all)
@@ -83,6 +110,11 @@ namespace Rendavan.Tests
 				result = Licensed(new Update[0], new[] { viewer }, found);
 				Assert.Empty(result[0]);
 				Assert.Equal(new[] { viewer, runtime }, result[1]);
+
+				// Co-requisites that need each other are each taken once.
+				runtime.CoreqId = new[] { new CoreqID { PackageId = "VIEWER", PackageVersion = "2.0" } };
+				Assert.Equal(new[] { viewer, runtime }, Licensed(new[] { viewer }, new Update[0], found)[0]);
+				Assert.Equal(new[] { runtime, viewer }, Licensed(new Update[0], new[] { runtime }, found)[1]);
 			}
 			finally
 			{

@@ -303,6 +303,9 @@ namespace Rendavan.Gui.CustomComponents
 			Point p = new Point(7, packagename.Height/2-4);
 			minbutton.Location = p; plusbutton.Location = p;
 
+			// A panel made without details has no items to arrange.
+			if(updatedetails == null)
+				return;
 
 			// The defer box and the decline link are laid out only for pick-list updates, matching
 			// the controls UseDetails leaves visible.
@@ -592,7 +595,7 @@ namespace Rendavan.Gui.CustomComponents
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			// A one-pixel separator along the bottom edge divides consecutive rows in the list.
-			e.Graphics.DrawLine(new Pen(SystemColors.ActiveBorder), 0, Height-1, Width-1, Height-1);
+			e.Graphics.DrawLine(SystemPens.ActiveBorder, 0, Height-1, Width-1, Height-1);
 
 			base.OnPaint (e);
 		}

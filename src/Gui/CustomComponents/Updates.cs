@@ -319,8 +319,8 @@ namespace Rendavan.Gui.CustomComponents
 
 		/// <summary>
 		/// Details must be stored before UseDetails and AdjustComponent, because both read
-		/// updatedetails; the parameterless constructor leaves it null, and SetNLSTexts reads its
-		/// Type.
+		/// updatedetails; the parameterless constructor leaves it null, so the row has no items
+		/// to arrange.
 		/// </summary>
 		public ReviewUpdate(UpdateDetails ud)
 		{
@@ -490,7 +490,7 @@ namespace Rendavan.Gui.CustomComponents
 			details.Text = Util.ResourceManager.GetString("VIEW_DETAILS_TEXT");
 			license.Text = Util.ResourceManager.GetString("VIEW_LICENSE_TEXT");
 			
-			switch (updatedetails.Type)
+			switch (updatedetails == null ? UpdateDetails.ReviewType.REVIEW : updatedetails.Type)
 			{
 				case UpdateDetails.ReviewType.REVIEW:
 				case UpdateDetails.ReviewType.TODEFER:
@@ -520,6 +520,8 @@ namespace Rendavan.Gui.CustomComponents
 			
 			int x = 10;
 			int y = 0;
+			if (updatedetails == null)
+				return;
 			
 			// Pick-list updates show the defer checkbox instead of a status label, so status width
 			// is ignored when deciding the layout.
@@ -680,7 +682,7 @@ namespace Rendavan.Gui.CustomComponents
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)  
 		{  
 			// Draws a one pixel separator along the bottom edge of each row.
-			e.Graphics.DrawLine(new Pen(SystemColors.ActiveBorder), 0,Height-1,Width-1,Height-1);
+			e.Graphics.DrawLine(SystemPens.ActiveBorder, 0,Height-1,Width-1,Height-1);
 			base.OnPaint(e);
 		} 
 

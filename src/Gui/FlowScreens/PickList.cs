@@ -275,6 +275,7 @@ namespace Rendavan.Gui.FlowScreens {
 			tab1.SetDiskHandler(new EventHandler(DiskCheck));
 			tab2.SetDiskHandler(new EventHandler(DiskCheck));
 			tab3.SetDiskHandler(new EventHandler(DiskCheck));
+			tab4.SetDiskHandler(new EventHandler(DiskCheck));
 			next.Size = Tools.GetLineSize(next);
 			cancel.Size = Tools.GetLineSize(cancel);
 			this.Resize += new EventHandler(PickList_Resize);

@@ -24,6 +24,10 @@ namespace Rendavan.Gui.Util
         private ArrayList deferupdateslist = null;
         private ArrayList allupdateslist = null;
 		private Hashtable index = null;
+		/// <summary>
+		/// The updates whose corequisites are being walked, so a corequisite cycle is walked once.
+		/// </summary>
+		private Hashtable walking = new Hashtable();
 
         private GUIController controller = null;
 		private Rendavan.Util.Log.RendavanLogger logger = Rendavan.Util.Log.RendavanLogger.Instance;
@@ -160,6 +164,10 @@ namespace Rendavan.Gui.Util
 		}
 		private void AddCorequiredUpdatesForDeferred(Coreq current)
 		{
+			// An update met again in its own corequisite chain is being walked already.
+			if (walking.Contains(current.Name))
+				return;
+			walking.Add(current.Name, null);
 			// Corequisites are added even if their own licence was never asked for here.
 			AddCoreqForDeferred(current);
 			int p = Int32.Parse((string)index[current.Name]);
@@ -168,11 +176,10 @@ namespace Rendavan.Gui.Util
 			{
 				for (int i = 0; i < clist.Length; i++)
 				{
-					// The recursion has no visited set, so a corequisite cycle would recurse
-					// without end.
 					AddCorequiredUpdatesForDeferred(clist[i]); 
 				}
 			}		   
+			walking.Remove(current.Name);
 		}
 		/// <summary>
 		/// An update already chosen for install is never also listed as deferred.
@@ -226,6 +233,9 @@ namespace Rendavan.Gui.Util
 		}
 		private void AddCorequiredUpdates(Coreq current)
 		{
+			if (walking.Contains(current.Name))
+				return;
+			walking.Add(current.Name, null);
 			// The update itself goes first, then every corequisite found through the index,
 			// recursively.
 			AddCoreq(current);
@@ -238,7 +248,7 @@ namespace Rendavan.Gui.Util
 					AddCorequiredUpdates(clist[i]); 
 				}
 			}
-		   
+			walking.Remove(current.Name);
 		}
 		private void AddCoreq(Coreq current)
 		{
@@ -272,11 +282,15 @@ namespace Rendavan.Gui.Util
 		}
 		/// <summary>
 		/// An update passes only if all its corequisites pass first, each checked recursively, and
-		/// then its own licence is accepted.
+		/// then its own licence is accepted. An update met again in its own corequisite chain
+		/// passes there; the call that met it first decides it.
 		/// </summary>
 		private bool ConditionSatisfied(Coreq current)
 		{
 			bool result = false;
+			if (walking.Contains(current.Name))
+				return true;
+			walking.Add(current.Name, null);
 			if (current.CoreqList.Length==0)
 				result = DisplayPackageLicense(current);
 			else
@@ -294,6 +308,7 @@ namespace Rendavan.Gui.Util
 				if (b)
 				   result = DisplayPackageLicense(current);
 			}
+			walking.Remove(current.Name);
 			return result;
 		}
 		private bool DisplayPackageLicense(Coreq current)

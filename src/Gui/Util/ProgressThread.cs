@@ -696,11 +696,10 @@ namespace Rendavan.Gui.Util
 		
 			TaskEvent ev = null;
 
-			//Loop until the task runs; this reporter is never aborted, so the wait also ends when
-			//the install has ended before it was seen running
+			//Loop until the file list is downloaded and the progress is completed
 			do
 			{
-			}while (!controller.Sdk.IsTaskRunning() && startThread.IsAlive);
+			}while (!controller.Sdk.IsTaskRunning());
 
 			while (!processfinished)
 			{
@@ -859,10 +858,9 @@ namespace Rendavan.Gui.Util
 						{}
 					}
 					break;
-				// No progress thread is aborted for a deferred install; its reporter loop ends
-				// only when the task reports completion.
+				// The deferred install's reporter is stopped as the install's is.
 				case ProgressType.INSTALLDEFERRED:
-					break;
+					goto case ProgressType.INSTALL;
 			}
 		}
 
