@@ -95,6 +95,12 @@ namespace Rendavan.Tests
 			Assert.Contains("-Dependencies(False)", text);
 			Assert.Contains("-_Coreq(True), name=RUNTIME Version=1.0^", text);
 			Assert.Contains("-SeverityOverride(True)", text);
+
+			// A node keeps its children in the order they came, past ten of them.
+			Node and = new Node("And", "And");
+			for (int i = 0; i < 12; i++)
+				and.AddSon(new Node("son" + i, "_OS"));
+			Assert.Equal(Enumerable.Range(0, 12).Select(i => "son" + i), and.GetSons().Select(n => n.Id));
 		}
 	}
 }

@@ -25,6 +25,9 @@ namespace Rendavan.Tests
 			File.SetLastWriteTimeUtc(file, new DateTime(2020, 2, 29, 12, 0, 0, DateTimeKind.Utc));
 			Assert.True(NoEgatherDetectionMethods.evalFileDate(file, "2020-02-29", 0));
 			Assert.False(NoEgatherDetectionMethods.evalFileDate(file, "2020-03-01", 0));
+			// At 13 hours from UTC it was written on the next day.
+			Assert.True(NoEgatherDetectionMethods.evalFileDate(file, "2020-03-01", 13));
+			Assert.False(NoEgatherDetectionMethods.evalFileDate(file, "2020-02-29", 13));
 			Assert.False(NoEgatherDetectionMethods.evalFileDate(file, "2020-02", 0));
 			Assert.False(NoEgatherDetectionMethods.evalFileDate(file + ".missing", "2020-02-29", 0));
 			File.Delete(file);

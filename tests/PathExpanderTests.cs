@@ -18,6 +18,9 @@ namespace Rendavan.Tests
 			Assert.Equal(EnvironmentManager.InstallDirectory + @"\egather", PathExpander.getExpandedPath(@"%SWDISTAPP%\egather"));
 			Assert.Equal(@"C:\IBMTOOLS\drivers", PathExpander.getExpandedPath(@"%IBMTOOLS%\drivers"));
 			Assert.Equal("no tokens", PathExpander.getExpandedPath(" no tokens "));
+			// A '%' that pairs with none stays in the text.
+			Assert.Equal("50% done", PathExpander.getExpandedPath("50% done"));
+			Assert.Equal(here + @"\50%", PathExpander.getExpandedPath(@"%PACKAGEPATH%\50%"));
 		}
 
 		[Fact]

@@ -16,7 +16,7 @@ namespace Rendavan.Tests
 		/// <summary>
 		/// Evaluates a rule element from the detection folder, with co-requisites in use.
 		/// </summary>
-		static bool Eval(string rule)
+		static bool Eval(string rule, RuleEvaluator evaluator = null)
 		{
 			XmlDocument document = new XmlDocument();
 			document.LoadXml(rule);
@@ -24,7 +24,7 @@ namespace Rendavan.Tests
 			System.Environment.CurrentDirectory = Path.Combine(Install.Data, "detection");
 			try
 			{
-				return new RuleEvaluator(EgatherManager.Egather, offered, true).EvaluateRule(Rules.Read(document.DocumentElement));
+				return (evaluator ?? new RuleEvaluator(EgatherManager.Egather, offered, true)).EvaluateRule(Rules.Read(document.DocumentElement));
 			}
 			finally
 			{
@@ -41,7 +41,7 @@ namespace Rendavan.Tests
 		public void RegistryRulesReadKeysAndEachValueType()
 		{
 			Install.Regedit(@"[HKEY_LOCAL_MACHINE\SOFTWARE\RendavanTest]", "\"Version\"=\"2.5.1\"", "\"Count\"=dword:00000005",
-				"\"Blob\"=hex:01,ff", "\"Paths\"=hex(7):61,00,00,00,62,00,00,00,00,00");
+				"\"Blob\"=hex:01,ff", "\"Paths\"=hex(7):61,00,00,00,62,00,00,00,00,00", "\"Long\"=\"" + new string('x', 300) + "\"");
 
 			Assert.True(Eval(@"<_RegistryKey><Key>HKEY_LOCAL_MACHINE\SOFTWARE\Missing</Key><Key>HKEY_LOCAL_MACHINE\SOFTWARE\RendavanTest</Key></_RegistryKey>"));
 			Assert.False(Eval(@"<_RegistryKey><Key>HKEY_LOCAL_MACHINE\SOFTWARE\Missing</Key></_RegistryKey>"));
@@ -49,15 +49,21 @@ namespace Rendavan.Tests
 			Assert.False(Eval(Value("REG_SZ", "<KeyName>Version</KeyName><Value>2.5</Value>")));
 			Assert.True(Eval(Value("REG_MULTI_SZ", "<KeyName>Paths</KeyName><Value>a</Value><Value>b</Value>")));
 			Assert.False(Eval(Value("REG_MULTI_SZ", "<KeyName>Paths</KeyName><Value>a</Value><Value>c</Value>")));
+			Assert.False(Eval(Value("REG_MULTI_SZ", "<KeyName>Paths</KeyName><Value>a</Value>")));
+			Assert.False(Eval(Value("REG_MULTI_SZ", "<KeyName>Paths</KeyName><Value>a</Value><Value>b</Value><Value>c</Value>")));
 			Assert.True(Eval(Value("REG_DWORD", "<KeyName>Count</KeyName><Value>5</Value>")));
 			Assert.False(Eval(Value("REG_DWORD", "<KeyName>Count</KeyName><Value>6</Value>")));
 			Assert.True(Eval(Value("REG_BINARY", "<KeyName>Blob</KeyName><Value>01,ff</Value>")));
 			Assert.False(Eval(Value("REG_BINARY", "<KeyName>Blob</KeyName><Value>01,fe</Value>")));
+			Assert.False(Eval(Value("REG_BINARY", "<KeyName>Blob</KeyName><Value>01</Value>")));
+			Assert.False(Eval(Value("REG_BINARY", "<KeyName>Blob</KeyName><Value>01,ff,00</Value>")));
 			Assert.True(Eval(Value("REG_SZ", "<KeyName>Version</KeyName><Level>2.5.*</Level>")));
 			Assert.False(Eval(Value("REG_SZ", "<KeyName>Version</KeyName><Level>3.*</Level>")));
 			Assert.True(Eval(Value("REG_DWORD", "<KeyName>Count</KeyName><Version>4^</Version>")));
 			Assert.False(Eval(Value("REG_SZ", "<KeyName>Version</KeyName><Version>^2.0</Version>")));
 			Assert.False(Eval(Value("REG_SZ", "<KeyName>Missing</KeyName><Value>2.5.1</Value>")));
+			// A value longer than the reader's buffer reads as none.
+			Assert.Null(Wow64RegistryKey.QueryRegValue("HKEY_LOCAL_MACHINE", @"SOFTWARE\RendavanTest", "Long", RegType.STRING));
 		}
 
 		[Fact]
@@ -112,6 +118,11 @@ namespace Rendavan.Tests
 			Assert.False(Eval("<Or>" + no + "</Or>"));
 			Assert.True(Eval("<Not>" + no + "</Not>"));
 			Assert.False(Eval("<Not><Or>" + no + yes + "</Or></Not>"));
+
+			// A co-requisite after a Not is outside it, so it is a parent.
+			RuleEvaluator evaluator = new RuleEvaluator(EgatherManager.Egather, offered, true);
+			Assert.True(Eval("<And><Not>" + no + "</Not><_Coreq name=\"RUNTIME\"><Level>*</Level></_Coreq></And>", evaluator));
+			Assert.Equal(new[] { "RUNTIME" }, System.Linq.Enumerable.Select(evaluator.GetParentCoreqs(), c => c.PackageId));
 		}
 	}
 }

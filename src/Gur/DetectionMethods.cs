@@ -70,6 +70,7 @@ namespace Rendavan.Gur
 							strKeys+=" \n" +registryKeys[i];
 							if(regKey!= null)
 							{
+								regKey.Close();
 								isDetected = true;
 								break;
 							}
@@ -128,11 +129,11 @@ namespace Rendavan.Gur
 				logger.Logger.Log(Level.DEBUG,"Registry Key Value to Evaluate: "+key+"\\"+keyName+ " is null or inexistent.");
 				return false;
 			}
+			// A stored value with another number of entries is not equal.
+			if(registry_value.Length != keyValue.Length)
+				return false;
 			int i=0;
 			// The loop runs over the registry entries and uses the same index into keyValue.
-			// keyValue must therefore have at least as many entries as the stored value. Extra
-			// expected entries past the stored count are not compared, and a stored value with no
-			// entries returns true.
 			foreach(string rew in registry_value)
 			{
 				if(!rew.Equals(keyValue[i]))
@@ -188,11 +189,13 @@ namespace Rendavan.Gur
 				logger.Logger.Log(Level.DEBUG,"Registry Key Value to Evaluate: "+key+"\\"+keyName+ " is null or inexistent.");
 				return false;
 			}
+			// A stored value of another length is not equal.
+			if(registry_value.Length != keyValue.Length)
+				return false;
 			int j=0;
 			string temp ="\n\tReg\t\tXML\n\t";
-			// The comparison runs over the stored bytes. keyValue must hold at least as many bytes
-			// as the registry value, and expected bytes beyond the stored length are ignored. The
-			// logged table lists only the pairs that matched before the first difference.
+			// The comparison runs over the stored bytes. The logged table lists only the pairs
+			// that matched before the first difference.
 			foreach(byte st in registry_value)
 			{ 
 				if(!st.Equals(keyValue[j]))
@@ -640,6 +643,8 @@ namespace Rendavan.Gur
 						//not element allows to evaluate only first child
 						break;
 					}
+					// The rules after the Not are outside it again.
+					notLevel = !notLevel;
 					break;
 			}
 

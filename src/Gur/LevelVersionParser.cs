@@ -285,7 +285,7 @@ namespace Rendavan.Gur
                     string debug = "Data to convert: "+S_pat[i]+"\n"+e.Message+"\n"+e.StackTrace;
                     Console.WriteLine(debug);
                     rendavanLog.Logger.Log(Level.FINE, "Wrong Parameters Format FormatException Catch");
-                   
+                    j++;
                 }
             }
 
@@ -304,7 +304,7 @@ namespace Rendavan.Gur
                     I_val[j] = 0;
                     Console.WriteLine(e.StackTrace);
                     rendavanLog.Logger.Log(Level.FINE, "Wrong Parameters Format FormatException Catch");
-                    
+                    j++;
                 }
             }
 

@@ -154,13 +154,13 @@ namespace Rendavan.Gur
 				DateTime compareDate = new DateTime(year, month, day);
 
 				TimeSpan compareTime = new TimeSpan(timeZone, 0, 0);
-				compareDate.Subtract(compareTime);
+				DateTime fileDate = file.LastWriteTimeUtc.Add(compareTime);
 
-				// Only the calendar day of the UTC last-write time is compared, never the time of
-				// day.
-				if ((file.LastWriteTimeUtc.Year == compareDate.Year) &&
-                    (file.LastWriteTimeUtc.Month == compareDate.Month) &&
-                    (file.LastWriteTimeUtc.Day == compareDate.Day))
+				// Only the calendar day of the last-write time in the given time zone (hours from
+				// UTC) is compared, never the time of day.
+				if ((fileDate.Year == compareDate.Year) &&
+                    (fileDate.Month == compareDate.Month) &&
+                    (fileDate.Day == compareDate.Day))
 					resultToReturn = true;
 
                 logger.Logger.Log(Level.DEBUG_LOW, "\nFile Date:     " + file.LastWriteTime.Year + "-" +

@@ -30,7 +30,7 @@ namespace Rendavan.Gur
         private string attribute = null;
 
         /// <summary>
-        /// The children are keyed by the child count at insertion time, written as a string.
+        /// The children are keyed by the child count at insertion time, so they keep that order.
         /// </summary>
         private SortedList sons;
 
@@ -73,13 +73,13 @@ namespace Rendavan.Gur
         }
 
         /// <summary>
-        /// The key is the current count, so keys are "0", "1", "2" and so on. AddSon never replaces
-        /// an existing child.
+        /// The key is the current count, so keys are 0, 1, 2 and so on. AddSon never replaces an
+        /// existing child.
         /// </summary>
         public void AddSon(Node n)
         {
             int position = this.sons.Count;
-            this.sons.Add(position.ToString(), n);
+            this.sons.Add(position, n);
         }
 
         public int CountSons()

@@ -41,7 +41,8 @@ namespace Rendavan.Gur
 
 			string[] testArray = path.Split('%');
 			int varCount = 0;
-			// The first pass only counts '%' signs, to size indices.
+			// The first pass only counts '%' signs, to size indices. An odd last '%' pairs with
+			// none and stays in the text.
 			for (int i = 0; i < path.ToCharArray().Length; i++) 
 			{
 			 	if (path.ToCharArray()[i].Equals('%')) 
@@ -50,12 +51,12 @@ namespace Rendavan.Gur
 			 	}
 			}
 
-			int[] indices = new int[varCount];
+			int[] indices = new int[varCount - varCount % 2];
 			varCount = 0;
 			
 			for (int i = 0; i < path.ToCharArray().Length; i++) 
 			{
-			 	if (path.ToCharArray()[i] == '%') 
+			 	if (path.ToCharArray()[i] == '%' && varCount < indices.Length) 
 			 	{
 			 		indices[varCount] = i;
 			 		varCount++;
@@ -88,8 +89,7 @@ namespace Rendavan.Gur
 				}
 
 				// The token includes both '%' signs, since substitute matches the full "%NAME%"
-				// form. Because indices[1+i] is read, an odd number of '%' signs runs past the
-				// array and throws IndexOutOfRangeException.
+				// form.
 				splittedPath[counter] = path.Substring(indices[i],indices[1+i]-indices[i]+1);
 				splittedPath[counter] = substitute( splittedPath[counter] );
 
@@ -117,9 +117,11 @@ namespace Rendavan.Gur
 				}
 			}
 
-            // If the path contained a %, stick the resolved parts together
-            if (path.IndexOf('%') != -1)
+            // If the path contained a token, stick the resolved parts together
+            if (varCount > 0)
             {
+                // A network path keeps its leading double backslash.
+                bool unc = path.StartsWith("\\\\");
                 path = "";
 
                 int origlen = splittedPath.Length;
@@ -130,6 +132,7 @@ namespace Rendavan.Gur
                 for (int x = 0; x < origlen; x++) path += splittedPath[x];
 
                 while (path.IndexOf("\\\\") != -1) path = path.Replace("\\\\", "\\");
+                if (unc) path = "\\" + path;
             }
 
             Console.WriteLine("Return Path: \"" + path + "\"");

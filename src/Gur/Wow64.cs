@@ -45,7 +45,7 @@ namespace Rendavan.Gur
 		#region Method to get Wow64 system directory:
 		[DllImport( "Kernel32.dll", CharSet=CharSet.Auto )]
 		public static extern uint GetSystemWow64Directory(
-			[MarshalAs(UnmanagedType.LPTStr)]string path,
+			[MarshalAs(UnmanagedType.LPTStr)]System.Text.StringBuilder path,
 			uint size );
 		#endregion
 
@@ -160,7 +160,9 @@ namespace Rendavan.Gur
 			path = path.ToLower();
 			string expectedPath = "";
 			string path2 = System.Environment.GetFolderPath( System.Environment.SpecialFolder.System ).ToLower();
-			string path3 = System.Environment.GetFolderPath( System.Environment.SpecialFolder.ProgramFiles ).ToLower();
+			// A 32-bit process is given the x86 folder as ProgramFiles; ProgramW6432 names the
+			// native one. The separator keeps "program files (x86)" from matching.
+			string path3 = ( System.Environment.GetEnvironmentVariable( "ProgramW6432" ) ?? System.Environment.GetFolderPath( System.Environment.SpecialFolder.ProgramFiles ) ).ToLower() + "\\";
 
 			// The System32 check runs first, so a path containing both folders is converted only
 			// for System32. Replace changes every occurrence of the folder name in the path.
@@ -176,9 +178,9 @@ namespace Rendavan.Gur
 
 		public static void Main()
 		{
-			string expectedPath = Console.ReadLine();
+			System.Text.StringBuilder expectedPath = new System.Text.StringBuilder( 500 );
 
-			uint num = GetSystemWow64Directory( expectedPath, 500 );
+			uint num = GetSystemWow64Directory( expectedPath, ( uint )expectedPath.Capacity );
 			Console.WriteLine( expectedPath );
 			Console.ReadLine();
 		}

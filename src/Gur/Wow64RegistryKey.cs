@@ -193,7 +193,8 @@ namespace Rendavan.Gur
 			{
 				try
 				{
-					if( RegQueryValueEx( regKeyResult, valueName, 0, ref type, outBuffer, ref outSize ) == 0 )
+					// No data buffer is passed, so a value of any size gives its type.
+					if( RegQueryValueEx( regKeyResult, valueName, 0, ref type, null, ref outSize ) == 0 )
 					{
 						logger.Logger.Log( Telrevex.Util.Log.Level.WARNING, "Registry value type: " + type.ToString() );
 						// A numeric string passed to Enum.Parse succeeds even when no member has
