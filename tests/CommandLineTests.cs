@@ -10,7 +10,7 @@ using Xunit;
 namespace Rendavan.Tests
 {
 	/// <summary>
-	/// The command line's search, filtering and action, as StartCommanLineParameters runs them
+	/// The command line's search, filtering and action, as StartCommandLineParameters runs them
 	/// before it shows its balloon, on the tests' install packages: good, bad, later (optional),
 	/// reboot, restart and driver, none with a licence.
 	/// </summary>

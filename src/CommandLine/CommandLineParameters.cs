@@ -133,17 +133,17 @@ namespace Rendavan.CommandLine
         /// <summary>
         /// summary
         /// </summary>
-        private const string SEVERITY1 = "Critical";
+        private const string SEVERITY_CRITICAL = "Critical";
         
         /// <summary>
         /// summary
         /// </summary>
-        private const string SEVERITY3 = "Optional";
+        private const string SEVERITY_OPTIONAL = "Optional";
 
         /// <summary>
         /// summary
         /// </summary>
-        private const string SEVERITY9 = "Extra";
+        private const string SEVERITY_EXTRA = "Extra";
         
         /// <summary>
         /// summary
@@ -176,7 +176,7 @@ namespace Rendavan.CommandLine
         /// Starts the command line parameters.
         /// </summary>
         /// <param name="arguments">summary</param>
-        public void StartCommanLineParameters(string[] arguments)
+        public void StartCommandLineParameters(string[] arguments)
         {
             try
             {
@@ -261,7 +261,7 @@ namespace Rendavan.CommandLine
             rendavanLogger.Info("Searching for Updates: " + searchMode);
             rendavanLogger.Info("Notify method: " + notifyMethod);
             // The SDK instance is kept in a static field so the handlers and the shutdown in
-            // StartCommanLineParameters reach the same object.
+            // StartCommandLineParameters reach the same object.
             sdk = SuSdk.Instance;
             sdk.ApplicationId = this.ApplicationId;
             SystemProperties sp = sdk.GetSystemProperties();
@@ -287,7 +287,7 @@ namespace Rendavan.CommandLine
 
             try
             {
-                bool tmpFlag = false;
+                bool scheduledOptional = false;
 
                 // Local license mode holds only when the repository is LOCAL and local licenses
                 // are set to be ignored, both compared without case; in that mode LicenseAvailable
@@ -312,8 +312,8 @@ namespace Rendavan.CommandLine
                             {
                                 // In critical mode a list shows Critical and Extra updates, but
                                 // download and install take only Critical ones.
-                                if (StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY1, true) ||
-                                    StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY9, true))
+                                if (StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_CRITICAL, true) ||
+                                    StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_EXTRA, true))
                                 {
                                     listUpdates.Add(update);
                                 }
@@ -321,13 +321,13 @@ namespace Rendavan.CommandLine
                             else if (notifyMethod == DOWNLOAD)
                             {
                                 if (isLocalLicense || !isLocalLicense && update.LicenseAvailable)
-                                    if (StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY1, true))
+                                    if (StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_CRITICAL, true))
                                         listUpdates.Add(update);
                             }
                             else if (notifyMethod == INSTALL)
                             {
                                 if (isLocalLicense || !isLocalLicense && update.LicenseAvailable)
-                                    if (StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY1, true)
+                                    if (StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_CRITICAL, true)
                                     && StringUtilities.Compare(reboot, "Default", true))
                                         listUpdates.Add(update);
                             }
@@ -336,28 +336,28 @@ namespace Rendavan.CommandLine
                             if (isNull(update.Package.Reboot)) reboot = "default";
                             else reboot = update.Package.Reboot.Type.ToString();
 
-                            // tmpFlag marks Optional updates when run with -scheduler, so
+                            // scheduledOptional marks Optional updates when run with -scheduler, so
                             // scheduled recommended runs skip them.
-                            tmpFlag = showSchedulerLic && StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY3, true);
+                            scheduledOptional = showSchedulerLic && StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_OPTIONAL, true);
 
                             if (notifyMethod == LIST)
                             {
-                                // Extra updates are listed even when tmpFlag would drop them, but
-                                // download and install never take Extra ones.
-                                if (!tmpFlag || StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY9, true))
+                                // Extra updates are listed even when scheduledOptional would drop them,
+                                // but download and install never take Extra ones.
+                                if (!scheduledOptional || StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_EXTRA, true))
                                     listUpdates.Add(update);
                             }
                             else if (notifyMethod == DOWNLOAD)
                             {
                                 if (isLocalLicense || !isLocalLicense && update.LicenseAvailable)
-                                    if (!tmpFlag && !StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY9, true))
+                                    if (!scheduledOptional && !StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_EXTRA, true))
                                         listUpdates.Add(update);
                             }
                             else if (notifyMethod == INSTALL)
                             {
                                 if (isLocalLicense || !isLocalLicense && update.LicenseAvailable)
-                                    if (!tmpFlag && StringUtilities.Compare(reboot, "Default", true) &&
-                                        !StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY9, true))
+                                    if (!scheduledOptional && StringUtilities.Compare(reboot, "Default", true) &&
+                                        !StringUtilities.Compare(update.Package.Severity.Type.ToString(), SEVERITY_EXTRA, true))
                                         listUpdates.Add(update);
                             }
                             break;
@@ -583,7 +583,7 @@ namespace Rendavan.CommandLine
                 sdk.ShutDownApplication();
 
             // This variant has only an Exit item, and every click on it ends the process.
-            InitializeComponents2();
+            InitializeNoResultsComponents();
             this.notifyIcon.ShowBalloon(balloonTitle,
                 balloonText,
                 NotificationIcon.NotifyInfoFlags.Info,
@@ -619,7 +619,7 @@ namespace Rendavan.CommandLine
 
         }
 
-        private void InitializeComponents2()
+        private void InitializeNoResultsComponents()
         {
             this.contextMenu = new ContextMenu();
             this.menuItemExit = new MenuItem();          
@@ -635,9 +635,9 @@ namespace Rendavan.CommandLine
             this.notifyIcon.Icon = ResourceManager.Icon;
             this.notifyIcon.Visible = true;
             this.notifyIcon.ContextMenu = this.contextMenu;
-            this.notifyIcon.Click += new System.EventHandler(this.NotifyIcon_Click2);
-            this.notifyIcon.DoubleClick += new System.EventHandler(this.NotifyIcon_DoubleClick2);
-            this.notifyIcon.BalloonClick += new System.EventHandler(this.NotifyIcon_BalloonClick2);
+            this.notifyIcon.Click += new System.EventHandler(this.NotifyIconNoResults_Click);
+            this.notifyIcon.DoubleClick += new System.EventHandler(this.NotifyIconNoResults_DoubleClick);
+            this.notifyIcon.BalloonClick += new System.EventHandler(this.NotifyIconNoResults_BalloonClick);
         }
         
         private void ShowUpdates()
@@ -766,7 +766,7 @@ namespace Rendavan.CommandLine
        /// <param name="sender">summary</param>
        /// <param name="e">summary</param>
       
-        private void NotifyIcon_Click2(object sender, EventArgs e)
+        private void NotifyIconNoResults_Click(object sender, EventArgs e)
         {
             System.Environment.Exit(0);
         }
@@ -775,7 +775,7 @@ namespace Rendavan.CommandLine
         /// </summary>
         /// <param name="sender">summary</param>
         /// <param name="e">summary</param>
-        private void NotifyIcon_DoubleClick2(object sender, EventArgs e)
+        private void NotifyIconNoResults_DoubleClick(object sender, EventArgs e)
         {
             
         }
@@ -785,7 +785,7 @@ namespace Rendavan.CommandLine
         /// </summary>
         /// <param name="sender">summary</param>
         /// <param name="e">summary</param>
-        private void NotifyIcon_BalloonClick2(object sender, EventArgs e)
+        private void NotifyIconNoResults_BalloonClick(object sender, EventArgs e)
         {            
             System.Environment.Exit(0);
         }
@@ -794,7 +794,7 @@ namespace Rendavan.CommandLine
         /// </summary>
         /// <param name="sender">summary</param>
         /// <param name="e">summary</param>
-        private void menuItemExit_Click2(object sender, EventArgs e)
+        private void menuItemExitNoResults_Click(object sender, EventArgs e)
         {
             System.Environment.Exit(0);
         }
@@ -818,7 +818,7 @@ namespace Rendavan.CommandLine
             if (args.Length > 0 && StringUtilities.Compare(args[0], COMMAND_LINE, true))
                 args = new List<string>(args).GetRange(1, args.Length - 1).ToArray();
             CommandLineParameters cmd = new CommandLineParameters();
-            cmd.StartCommanLineParameters(args);
+            cmd.StartCommandLineParameters(args);
             return 0;
         }
     }
