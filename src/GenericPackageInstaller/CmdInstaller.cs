@@ -51,7 +51,7 @@ namespace Rendavan.GenericPackageInstaller
               // is then compared with the expected code.
               installationCommands = update.GetInstallCommands;
 
-              if (installationCommands.UserContext && !isAdiminstrator)
+              if (installationCommands.UserContext && !isAdministrator)
               {
                   logger.Severe("The installation will be set to failed: you can't install under the 'User Context' if the user belongs to a non-administrator group");
                   return false;
@@ -83,7 +83,7 @@ namespace Rendavan.GenericPackageInstaller
           }
 
           // Success is an exact match with the package's expected return code.
-          installationStatus = (output == installationCommands.RC)?true:false;
+          installationStatus = output == installationCommands.RC;
 
           logger.Logger.Log(Level.DEBUG, 
                             String.Format("Expected return code: {0}, Installation return code: {1}", 

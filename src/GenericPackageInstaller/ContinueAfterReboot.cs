@@ -18,10 +18,9 @@ namespace Rendavan.GenericPackageInstaller
         Update [] updatesList = null;
         RendavanLogger rendavanLogger=null;
         /// <summary>
-        /// Despite the name this is the Run key, not RunOnce, so the entry stays until
-        /// CleanRegistry removes it.
+        /// The Run key, so the entry stays until CleanRegistry removes it.
         /// </summary>
-        static readonly string RUN_ONCE = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run\";
+        static readonly string RUN = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run\";
         static readonly String CONTINUE_AFTER_REBOOT = "ContinueAfterReboot";
         static readonly String RENDAVAN = "Rendavan.exe CONTINUEINSTALL";
 
@@ -47,7 +46,7 @@ namespace Rendavan.GenericPackageInstaller
            int res = WindowsServiceInstaller.ExecuteCommand(dir,
                                                 
                                                 cmdName, 
-                                                "/add /path " + RUN_ONCE 
+                                                "/add /path " + RUN 
                                                 + " /key " + CONTINUE_AFTER_REBOOT 
                                                 + " /value " + EnvironmentManager.InstallDirectory + RENDAVAN
                                                 + " /type sz");
@@ -66,7 +65,7 @@ namespace Rendavan.GenericPackageInstaller
            int res = WindowsServiceInstaller.ExecuteCommand(dir, 
                                                 
                                                 cmdName, 
-                                                "/delete /path " + RUN_ONCE 
+                                                "/delete /path " + RUN 
                                                 + " /key " + CONTINUE_AFTER_REBOOT 
                                                 + " /value " + EnvironmentManager.InstallDirectory + RENDAVAN
                                                 + " /type sz");

@@ -57,7 +57,7 @@ namespace Rendavan.GenericPackageInstaller
         protected bool FILE_NOT_FOUND = false;
         protected String cmd = "";
         protected String args = "";
-        protected bool isAdiminstrator = false;
+        protected bool isAdministrator = false;
         protected int progress = 0;
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Rendavan.GenericPackageInstaller
             logger.Logger.Log(Level.DEBUG, 
                               String.Format("Update Local Directory: {0}", update.LocalPath));
             // Checked once here; the installers refuse user-context installs when this is false.
-            isAdiminstrator = IsAdministrator();
+            isAdministrator = IsAdministrator();
         }
 
         /// <summary>
@@ -193,7 +193,6 @@ namespace Rendavan.GenericPackageInstaller
                 // cast below throws.
                 AppDomain.CurrentDomain.SetPrincipalPolicy(PrincipalPolicy.WindowsPrincipal);
                 WindowsPrincipal principal = (WindowsPrincipal)Thread.CurrentPrincipal;
-                WindowsIdentity identity = (WindowsIdentity)principal.Identity;
 
                 isAdmin = principal.IsInRole(WindowsBuiltInRole.Administrator);
 
@@ -219,7 +218,7 @@ namespace Rendavan.GenericPackageInstaller
         /// <summary>
         /// Read once when the class loads, so later environment changes are not seen.
         /// </summary>
-        private static System.Collections.ICollection collection = 
+        private static System.Collections.ICollection environmentValues = 
             System.Environment.GetEnvironmentVariables().Values;
 
         private static bool ExistsInEnvironment(string command)
@@ -227,7 +226,7 @@ namespace Rendavan.GenericPackageInstaller
             bool exist = false;
 
             // Every environment variable value is searched, not only PATH, split on semicolons.
-            foreach(String path in collection)
+            foreach(String path in environmentValues)
             {
                 String expandedPath = System.Environment.ExpandEnvironmentVariables(path);
                 String[] dirs = expandedPath.Split(new char[]{';'});

@@ -56,7 +56,7 @@ namespace Rendavan.GenericPackageInstaller
           {
               installationCommands = update.GetInstallCommands;
 
-              if (installationCommands.UserContext && !isAdiminstrator)
+              if (installationCommands.UserContext && !isAdministrator)
               {
                   logger.Severe("The installation will be set to failed: you can't install under the 'User Context' if the user belongs to a non-administrator group");
                   return false;
@@ -100,11 +100,11 @@ namespace Rendavan.GenericPackageInstaller
 
                      logger.Logger.Log(Level.INFO, 
                                        "Values to use for the INF installation (the windows service is required)-> INF path: " + installationCommands.InfFile + ", HardwareID: "+hardwareID);
-                     int res1 =  WindowsServiceInstaller.ExecuteInf(EnvironmentManager.InstallDirectory,installationCommands.InfFile, hardwareID);
+                     int result =  WindowsServiceInstaller.ExecuteInf(EnvironmentManager.InstallDirectory,installationCommands.InfFile, hardwareID);
 
                      // The service reports success with a non-zero result, the reverse of a
                      // process exit code; the first success stops the loop.
-                     if (res1 != 0)
+                     if (result != 0)
                      {
                         installationStatus = true;
                         logger.Logger.Log(Level.DEBUG, 
@@ -126,9 +126,9 @@ namespace Rendavan.GenericPackageInstaller
                     {
                         logger.Info(String.Format("Installing {0} update with compatible id: {1}", 
                                                    update.Title, hardwareID));
-                        int res1 =  WindowsServiceInstaller.ExecuteInfByCompatibleID(EnvironmentManager.InstallDirectory,installationCommands.InfFile, hardwareID);
+                        int result =  WindowsServiceInstaller.ExecuteInfByCompatibleID(EnvironmentManager.InstallDirectory,installationCommands.InfFile, hardwareID);
                         
-                        if (res1 != 0)
+                        if (result != 0)
                         {
                             installationStatus = true;
                             logger.Logger.Log(Level.DEBUG, 
