@@ -376,14 +376,14 @@ namespace Rendavan.Engine
 		public IList GetUpdateWithStatus(UpdateStatus status)
 		{
 			IList lst = new ArrayList();
-            IDictionary o = new Hashtable();
+            IDictionary values;
 
 			if (status == UpdateStatus.CANDIDATE || status == UpdateStatus.PICK_LIST)
-                o = updateValuesTemp;
+                values = updateValuesTemp;
             else
-                o = updateValues;
+                values = updateValues;
 			
-			foreach (DictionaryEntry d in o)			
+			foreach (DictionaryEntry d in values)			
 			{
 				Update upd = (Update) d.Value;
                 if (upd.Status.Equals (status)) lst.Add(upd.CloneUpdate());
@@ -404,10 +404,7 @@ namespace Rendavan.Engine
 				return;
             }
 
-			IDictionary all= new Hashtable();
-			all = this.updateValues;
-            
-			foreach (DictionaryEntry d in all)			
+			foreach (DictionaryEntry d in this.updateValues)			
 			{
 				Update up = (Update) d.Value;
 				if(up == null)
@@ -466,10 +463,7 @@ namespace Rendavan.Engine
 
         private void DeleteUpdateXmlInformation()
         {
-            IDictionary all = new Hashtable();
-            all = this.updateValues;
-
-            foreach (DictionaryEntry d in all)
+            foreach (DictionaryEntry d in this.updateValues)
             {
                 Update up = (Update)d.Value;
                 if(up == null)

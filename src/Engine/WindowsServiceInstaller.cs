@@ -12,7 +12,7 @@ namespace Rendavan.Engine
 	/// </summary>
 	public class WindowsServiceInstaller
 	{
-        private const string windowsService = "RendavanCommandLauncher.exe";
+        private const string commandLauncher = "RendavanCommandLauncher.exe";
 		private static string rendavanDirectory = EnvironmentManager.InstallDirectory;			
 		private static RendavanLogger logger = RendavanLogger.Instance;
         private const string ACTION_PARAM = " /execute ";
@@ -65,7 +65,7 @@ namespace Rendavan.Engine
 
 				System.Diagnostics.Process p = new System.Diagnostics.Process();
 				p.StartInfo = new System.Diagnostics.ProcessStartInfo(
-                    rendavanDirectory + windowsService, 
+                    rendavanDirectory + commandLauncher, 
                     ACTION_PARAM + command + 
                     ARGS_PARAM + arguments +
                     DIRECTORY_PARAM + directory +
@@ -75,8 +75,8 @@ namespace Rendavan.Engine
 				if (Type.GetType("Mono.Runtime") != null)
 					p.StartInfo.Arguments = p.StartInfo.Arguments.Replace("\\", "\\\\");
 
-				logger.Info("File name path: " + p.StartInfo.FileName.ToString());
-				logger.Info("Arguments: " + p.StartInfo.Arguments.ToString());
+				logger.Info("File name path: " + p.StartInfo.FileName);
+				logger.Info("Arguments: " + p.StartInfo.Arguments);
 				// Start the process
 				p.Start();
 

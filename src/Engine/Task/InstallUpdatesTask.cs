@@ -7,7 +7,7 @@ namespace Rendavan.Engine.Task
 	/// </summary>
 	public class InstallUpdatesTask : Task
 	{
-		#region Atttrributes
+		#region Attributes
 		private bool installDeferred = false;
 		private readonly string NAME = "InstallUpdatesTask";
 		#endregion
