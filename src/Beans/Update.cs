@@ -121,8 +121,8 @@ namespace Rendavan.Beans {
 			/** if it is Internationalized, we must search fileType.Files for the language matching file, Default if not there */
 			if (fileType.Type == FileListType.README || fileType.Type == FileListType.LICENSE) {
 
-				IList listI = new ArrayList();
-				IList listD = new ArrayList();
+				IList languageFiles = new ArrayList();
+				IList defaultFiles = new ArrayList();
 
 				// try and find matches in both
 				for (int i = 0; i < fileType.Count; i++) {
@@ -132,21 +132,21 @@ namespace Rendavan.Beans {
 						file.ServerPath = this.serverURL + fileType[i].Name;
 						file.CRC  = fileType[i].CRC;
 						file.Size = fileType[i].Size;
-						listI.Add(file);
+						languageFiles.Add(file);
 					} else if (StringUtilities.Compare(fileType[i].Id.ToString(), fileType.Default.ToString(), true)) {
 						FileToDownloadBean file = new FileToDownloadBean();
 						file.LocalPath = this.LocalPath + fileType[i].Name;
 						file.ServerPath = this.serverURL + fileType[i].Name;
 						file.CRC  = fileType[i].CRC;
 						file.Size = fileType[i].Size;
-						listD.Add(file);
+						defaultFiles.Add(file);
 					}
 				}
 
-				if (((ICollection)listI).Count > 0)
-					return listI;
+				if (languageFiles.Count > 0)
+					return languageFiles;
 				else      // otherwise return default, which may be empty, but thats ok
-					return listD;
+					return defaultFiles;
 			}
 
 			return new ArrayList();
@@ -156,16 +156,14 @@ namespace Rendavan.Beans {
 		 * @return returns internationalized readme files
 		 */
 		public IList GetReadmeFiles() {
-			IList list = GetFiles(packageElement.Files.Readmes);
-			return list;
+			return GetFiles(packageElement.Files.Readmes);
 		}
 
 		/**
 		 * @return returns internationalized license files
 		 */
 		public IList GetLicenseFiles() {
-			IList list = GetFiles(packageElement.Files.Licenses);
-			return list;
+			return GetFiles(packageElement.Files.Licenses);
 		}
 
 
@@ -322,15 +320,15 @@ namespace Rendavan.Beans {
 
 				INFCmdElement[] lineElements = packageElement.Install.INFCmd;
 				Language dflt = packageElement.Install.Default;
-				INFCmdElement toRet = null;
-				foreach (INFCmdElement infLineElements in lineElements) {
+				INFCmdElement infLine = null;
+				foreach (INFCmdElement infLineElement in lineElements) {
 					// if this one matches the language, return it!
-					if (infLineElements.Id.ToString() == NlsResources.Instance.LanguageForReadmeAndLicense)
-						return infLineElements;
-					else if (infLineElements.Id == dflt)  // if not, default it!
-						toRet = infLineElements;
+					if (infLineElement.Id.ToString() == NlsResources.Instance.LanguageForReadmeAndLicense)
+						return infLineElement;
+					else if (infLineElement.Id == dflt)  // if not, default it!
+						infLine = infLineElement;
 				}
-				return toRet;
+				return infLine;
 			}
 		}
 		
