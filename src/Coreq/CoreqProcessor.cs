@@ -50,7 +50,7 @@ namespace Rendavan.Coreq
 			// Fixed-point loop. Each pass may admit updates whose co-requisites were admitted
 			// earlier, so it repeats until a full pass adds nothing. The order of inPickList is
 			// the order in which updates became installable.
-			ArrayList pendingUdpates = new ArrayList(updates);
+			ArrayList pendingUpdates = new ArrayList(updates);
 			ArrayList inPickList = new ArrayList();
 
 			bool somethingFound = false;
@@ -58,9 +58,9 @@ namespace Rendavan.Coreq
 			do
 			{
 				somethingFound = false;
-				for (int i = 0; i < pendingUdpates.Count; i++)
+				for (int i = 0; i < pendingUpdates.Count; i++)
 				{
-					Update currUpdate = pendingUdpates[i] as Update;
+					Update currUpdate = pendingUpdates[i] as Update;
 					// Rebuilt for each candidate so an update admitted earlier in this same pass
 					// already counts as an available co-requisite.
 					CoreqID[] coreqs = GetAvailableCoreqs(inPickList);
@@ -69,7 +69,7 @@ namespace Rendavan.Coreq
 						somethingFound = true;
 						// Decrement so the element shifted into slot i is not skipped after
 						// RemoveAt.
-						pendingUdpates.RemoveAt(i--);
+						pendingUpdates.RemoveAt(i--);
 						inPickList.Add(currUpdate);
 					}
 				}
@@ -89,11 +89,9 @@ namespace Rendavan.Coreq
 		private CoreqID[] GetAvailableCoreqs(ArrayList updatesInPickList)
 		{
 			ArrayList coreqsResult = new ArrayList();
-			Update[] updatesInPickListArray = (updatesInPickList.ToArray(typeof(Update)) as Update[]);
 
-			for (int i = 0; i < updatesInPickListArray.Length; i++)
+			foreach (Update update in updatesInPickList)
 			{
-				Update update = updatesInPickListArray[i];
 				CoreqID coreqId = new CoreqID();
 				coreqId.PackageId = update.Package.Name;
 				coreqId.PackageVersion = update.Package.Version;
@@ -172,7 +170,7 @@ namespace Rendavan.Coreq
 
 		private void UpdateDatabaseStatus(ArrayList updatesInPickList)
 		{
-			foreach(Update update in (updatesInPickList.ToArray(typeof(Update)) as Update[]))
+			foreach(Update update in updatesInPickList)
 			{
 				// Only NEW updates are promoted to PICK_LIST. A database failure is logged, but
 				// the in-memory status has already changed.

@@ -54,7 +54,7 @@ namespace Rendavan.Coreq
 		{
 			ArrayList noRebootList = new ArrayList();
 			ArrayList rebootRequiredList = new ArrayList();
-			ArrayList noneList = new ArrayList();
+			ArrayList rebootImmediatelyList = new ArrayList();
 			ArrayList cannotQuiesceList = new ArrayList();
 			Update[] orderedList = null;
 			for (int i = 0; i < updates.Length; i++)
@@ -69,7 +69,7 @@ namespace Rendavan.Coreq
 						noRebootList.Add(updates[i]);
 						break;
 					case RebootType.RebootImmediately:
-						noneList.Add(updates[i]);
+						rebootImmediatelyList.Add(updates[i]);
 						break;
 					case RebootType.RebootRequired:
 						rebootRequiredList.Add(updates[i]);
@@ -79,13 +79,13 @@ namespace Rendavan.Coreq
 						break;
 				}
 			}
-			orderedList = new Update[noRebootList.Count + rebootRequiredList.Count + noneList.Count + cannotQuiesceList.Count];
+			orderedList = new Update[noRebootList.Count + rebootRequiredList.Count + rebootImmediatelyList.Count + cannotQuiesceList.Count];
 
 			rendavanLog.Logger.Log(Level.DEBUG, "Ordered list by reboot type : ");
 			InsertArrayList(orderedList, noRebootList, 0);
-			InsertArrayList(orderedList, noneList, noRebootList.Count);
-			InsertArrayList(orderedList, rebootRequiredList, noRebootList.Count + noneList.Count);
-			InsertArrayList(orderedList, cannotQuiesceList, noRebootList.Count + noneList.Count + rebootRequiredList.Count);
+			InsertArrayList(orderedList, rebootImmediatelyList, noRebootList.Count);
+			InsertArrayList(orderedList, rebootRequiredList, noRebootList.Count + rebootImmediatelyList.Count);
+			InsertArrayList(orderedList, cannotQuiesceList, noRebootList.Count + rebootImmediatelyList.Count + rebootRequiredList.Count);
 
 			return orderedList;
 		}

@@ -33,7 +33,7 @@ namespace Rendavan.Coreq
 			for (int i = 0; i < result.Count; i++)
 			{
 				// Verify detect install evaluation
-				if (ProcessUpdate(result[i] as Update) == true)
+				if (ProcessUpdate(result[i] as Update))
 				{
 					rendavanLog.Logger.Log(Level.DEBUG, " Update already installed: " + (result[i] as Update).Id);
 					result.RemoveAt(i);

@@ -49,7 +49,6 @@ namespace Rendavan.Coreq
 			// On any failure isOverriden stays false, so the original severity is kept.
 			try
 			{
-				System.IO.FileInfo file= new System.IO.FileInfo(update.LocalPath);
 				System.Environment.CurrentDirectory = update.LocalPath;
 				rendavanLog.Logger.Log(Level.DEBUG, "Current directory set to: " + System.Environment.CurrentDirectory);
 
