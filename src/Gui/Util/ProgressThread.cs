@@ -443,7 +443,7 @@ namespace Rendavan.Gui.Util
 					progressscreen.SetPercentaje(initial + (int)Math.Ceiling((double)(previousprogress * factor)),
 						Tools.GetByteSize(ev.Event.DownloadEvent.BytesDownloaded),
 						Tools.GetByteSize(ev.Event.DownloadEvent.TotalBytesToDownload),
-						Tools.GetByteSize(ev.Event.DownloadEvent.BytesRemainig));
+						Tools.GetByteSize(ev.Event.DownloadEvent.BytesRemaining));
 				else 
 					progressscreen.OverallProgress = initial + (int)Math.Ceiling((double)(previousprogress * factor));	
 			}			
@@ -622,7 +622,7 @@ namespace Rendavan.Gui.Util
 					progressscreen.SetPercentaje(initial + (int)Math.Ceiling((double)(previousprogress*factor)),
 						Tools.GetByteSize(ev.Event.DownloadEvent.BytesDownloaded),
 						Tools.GetByteSize(ev.Event.DownloadEvent.TotalBytesToDownload),
-						Tools.GetByteSize(ev.Event.DownloadEvent.BytesRemainig));
+						Tools.GetByteSize(ev.Event.DownloadEvent.BytesRemaining));
 				else if (ev.Event.InstallEvent != null) 
 				{
 					progressscreen.InstallingUpdate = ev.Event.InstallEvent.CurrentDescriptionInstalling;

@@ -24,7 +24,7 @@ namespace Rendavan.Sdk.Event
 			set{ this.totalBytesToDownload = value; }
 		}
 
-		public long BytesRemainig
+		public long BytesRemaining
 		{
 			get{ return this.totalBytesToDownload - this.bytesDownloaded; }
 		}
