@@ -50,7 +50,7 @@ namespace Rendavan.Environment
 		private const string TVT_MODE = "/tvt";
 		private const string SCHEDULER_MODE = "scheduler";
 		private const string COMMAND_LINE_MODE = "/cm";
-		private const int Level= 6;
+		private const int LEVELS= 6;
 		
 		private bool repositorySwitch= false;
 		private static bool regSwitch = false;
@@ -112,9 +112,9 @@ namespace Rendavan.Environment
 		private string helpFileName= null;
 		private string valid_TimeSpan= null;
 
-		string[] level= new string[Level];
-		string[] regroot= new string[Level];
-		string[] type= new string[Level];
+		string[] level= new string[LEVELS];
+		string[] regroot= new string[LEVELS];
+		string[] type= new string[LEVELS];
 
 		private EnvironmentManager()
 		{
@@ -160,7 +160,7 @@ namespace Rendavan.Environment
 			bool defaultsImported= false;
 
 			
-			for(i= 0; i < Level; i++)
+			for(i= 0; i < LEVELS; i++)
 			{
 				try
 				{
@@ -364,8 +364,6 @@ namespace Rendavan.Environment
 				{
 					string vendor= "";
 				
-					string path= EnvironmentManager.InstallDirectory + "TvtBiosCheck.exe";
-				
 					int success=Rendavan.Engine.WindowsServiceInstaller.ExecuteShell(EnvironmentManager.InstallDirectory, "TvtBiosCheck.exe", "/CopyrightString");
 					if(success==0)
 					{
@@ -412,15 +410,15 @@ namespace Rendavan.Environment
 			get
 			{
 				//Check how update was launched
-				string LastLaunchedArgs= this.LastLaunchedArgs;
-				if(null == LastLaunchedArgs || LastLaunchedArgs.Trim().Equals(string.Empty))
+				string args= this.LastLaunchedArgs;
+				if(null == args || args.Trim().Equals(string.Empty))
 					return HTTP_MANUAL;
-				LastLaunchedArgs= LastLaunchedArgs.ToLower(CultureInfo.InvariantCulture);
-				if(LastLaunchedArgs.StartsWith(EnvironmentManager.TVT_MODE))
+				args= args.ToLower(CultureInfo.InvariantCulture);
+				if(args.StartsWith(EnvironmentManager.TVT_MODE))
 					return HTTP_ACTIVE_UPDATE;
-				else if(LastLaunchedArgs.EndsWith(EnvironmentManager.SCHEDULER_MODE))//The second argument may vary for each timer type
+				else if(args.EndsWith(EnvironmentManager.SCHEDULER_MODE))//The second argument may vary for each timer type
 					return HTTP_SCHEDULER;
-				else if(LastLaunchedArgs.StartsWith(EnvironmentManager.COMMAND_LINE_MODE))
+				else if(args.StartsWith(EnvironmentManager.COMMAND_LINE_MODE))
 					return HTTP_COMMAND_LINE;
 				else
 					return "";
@@ -442,7 +440,7 @@ namespace Rendavan.Environment
 		
 		private static int runCmd(string cmd, string sArgs)
 		{
-			Process CMD= new Process();
+			Process process= new Process();
 			ProcessStartInfo cmdInfo;
 
 			if(sArgs == null || sArgs == "")
@@ -454,20 +452,20 @@ namespace Rendavan.Environment
 				cmdInfo= new ProcessStartInfo(cmd, sArgs);
 			
 			cmdInfo.WindowStyle= ProcessWindowStyle.Hidden;
-			CMD.StartInfo = cmdInfo;
+			process.StartInfo = cmdInfo;
 
-			logger.Info("\n\nFileName Path: "+CMD.StartInfo.FileName.ToString()+" "+sArgs+"\n\n");
+			logger.Info("\n\nFileName Path: "+process.StartInfo.FileName+" "+sArgs+"\n\n");
 
-			CMD.Start();
+			process.Start();
 			int exitCode=0;
 			try
 			{
-				while (!CMD.HasExited)
-					CMD.WaitForExit();
+				while (!process.HasExited)
+					process.WaitForExit();
 		
-				exitCode = CMD.ExitCode;
+				exitCode = process.ExitCode;
 		
-				CMD.Close();
+				process.Close();
 			}
 			catch (Exception e)
 			{
@@ -755,33 +753,32 @@ namespace Rendavan.Environment
 		private SortedList GetSubKeys(RegistryKey key)
 		{
 		   string[] subkeys = key.GetSubKeyNames();
-		   SortedList sl1 = new SortedList();
+		   SortedList paths = new SortedList();
 		   
 		   for(int i=0; i<subkeys.Length; i++)
 		   {
-				RegistryKey sk1 = key.OpenSubKey(subkeys[i]);
-				if(sk1.SubKeyCount>0)
+				RegistryKey subKey = key.OpenSubKey(subkeys[i]);
+				if(subKey.SubKeyCount>0)
 				{
-					SortedList sl = new SortedList();
-					sl = GetSubKeys(sk1);
-					int k = sl1.Count;
+					SortedList subPaths = GetSubKeys(subKey);
+					int k = paths.Count;
 					int j;
-					for(j=0; j< sl.Count; j++)
-						sl1.Add(k + j, subkeys[i] + @"\" + sl.GetByIndex(j)); 
-					string[] names = sk1.GetValueNames();
-					k = sl1.Count;
+					for(j=0; j< subPaths.Count; j++)
+						paths.Add(k + j, subkeys[i] + @"\" + subPaths.GetByIndex(j)); 
+					string[] names = subKey.GetValueNames();
+					k = paths.Count;
 					for(int l=0; l<names.Length; l++)
-						sl1.Add(k + l, subkeys[i] + @"\" + names[l]); 					
+						paths.Add(k + l, subkeys[i] + @"\" + names[l]); 					
 				}
 				else
 				{
-					string[] names = sk1.GetValueNames();
-					int k = sl1.Count;
+					string[] names = subKey.GetValueNames();
+					int k = paths.Count;
 					for(int l=0; l<names.Length; l++)
-						sl1.Add(k + l, subkeys[i] + @"\" + names[l]); 					
+						paths.Add(k + l, subkeys[i] + @"\" + names[l]); 					
 				}	
 		   }
-		   return sl1;								
+		   return paths;								
 		}
 		
 		public void closeEM()
@@ -1194,14 +1191,13 @@ namespace Rendavan.Environment
 		{
 			try
 			{
-		    	string key= @"SOFTWARE\Evritra\System Update\Policies";
-				Microsoft.Win32.RegistryKey Ptmp= Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key,true);
-		    	if(Ptmp != null)
+				Microsoft.Win32.RegistryKey policiesKey= Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Policies,true);
+		    	if(policiesKey != null)
 		    	{
-					if(Ptmp.SubKeyCount > 0)
+					if(policiesKey.SubKeyCount > 0)
 					{
-						SortedList list= this.GetSubKeys(Ptmp);
-						Microsoft.Win32.RegistryKey P= Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\System Update\Preferences",true);
+						SortedList list= this.GetSubKeys(policiesKey);
+						Microsoft.Win32.RegistryKey preferencesKey= Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Preferences,true);
 						string name, dir, value;
 						object val;
 						foreach(DictionaryEntry dict in list)
@@ -1209,18 +1205,18 @@ namespace Rendavan.Environment
 							name= dict.Value as string;
 							dir= name.Substring(0, name.LastIndexOf('\\'));
 							value= name.Substring(name.LastIndexOf('\\') + 1);
-							val= Ptmp.OpenSubKey(dir).GetValue(value);
-							P.CreateSubKey(dir).SetValue(value, val);
+							val= policiesKey.OpenSubKey(dir).GetValue(value);
+							preferencesKey.CreateSubKey(dir).SetValue(value, val);
 						}
-						Ptmp.Close();
-						P.Close();
-						Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\System Update", true).DeleteSubKeyTree("Policies");
+						policiesKey.Close();
+						preferencesKey.Close();
+						Microsoft.Win32.Registry.LocalMachine.OpenSubKey(PRODUCT_KEY, true).DeleteSubKeyTree("Policies");
 						EnvironmentManager.logger.Info("RENDAVAN2 Policies were succesfully exported");
 					}
 					else
 					{
 						EnvironmentManager.logger.Severe("The policies entry is empty. Deleting this value.");
-						Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\System Update", true).DeleteSubKey("Policies");
+						Microsoft.Win32.Registry.LocalMachine.OpenSubKey(PRODUCT_KEY, true).DeleteSubKey("Policies");
 					}
 				}
 				else

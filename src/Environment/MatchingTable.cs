@@ -143,7 +143,6 @@ namespace Rendavan.Environment
             try
             {
                 int i = 0;
-                i = 0;
                 for (i = 0; i < KeyName.Count; i++)
                     if (KeyName[i].ToString().Trim().ToLower() == field.Trim().ToLower() && key.Trim().ToLower().EndsWith(KeyPath[i].ToString().Trim().ToLower()))
                     {

@@ -15,7 +15,7 @@ namespace Rendavan.Environment
 		protected string path;
 		static RendavanLogger logger = RendavanLogger.Instance;
 	    static string val = "";
-	    static string[] val1;
+	    static string[] multiValue;
 
 		public Settings()
 		{
@@ -75,9 +75,9 @@ namespace Rendavan.Environment
                 if (EnvironmentManager.RegSwitch) openkeyflag = Gur.Wow64RegistryKey.OpenRegKey(root, key);
                 if (openkeyflag)
                 {
-                    byte[] value1 = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRING);
+                    byte[] data = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRING);
                     Gur.Wow64.EnableRedirection();
-                    string temp = System.Text.Encoding.Default.GetString(value1);
+                    string temp = System.Text.Encoding.Default.GetString(data);
                     val = temp.TrimEnd(new char[] { '\0' });
                     MatchingTable.GetLevel(root, key, field);
 
@@ -89,8 +89,8 @@ namespace Rendavan.Environment
                     openkeyflag = Gur.Wow64RegistryKey.OpenRegKey(root, key);
                     if (openkeyflag)
                     {
-                        byte[] value2 = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRING);
-                        string temp = System.Text.Encoding.Default.GetString(value2);
+                        byte[] data = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRING);
+                        string temp = System.Text.Encoding.Default.GetString(data);
                         val = temp.TrimEnd(new char[] { '\0' });
                         MatchingTable.GetLevel(root, key, field);
                     }
@@ -158,10 +158,10 @@ namespace Rendavan.Environment
                 if (EnvironmentManager.RegSwitch) openkeyflag = Gur.Wow64RegistryKey.OpenRegKey(root, key);
                 if (openkeyflag)
                 {
-                    byte[] value1 = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRINGARRAY);
+                    byte[] data = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRINGARRAY);
                     Gur.Wow64.EnableRedirection();
-                    val = System.Text.Encoding.Default.GetString(value1);
-		            val1 = val.TrimEnd(new char[] { '\0' }).Split(new char[] { '\0' });
+                    val = System.Text.Encoding.Default.GetString(data);
+		            multiValue = val.TrimEnd(new char[] { '\0' }).Split(new char[] { '\0' });
 
                 }
                 else
@@ -170,9 +170,9 @@ namespace Rendavan.Environment
                     openkeyflag = Gur.Wow64RegistryKey.OpenRegKey(root, key);
                     if (openkeyflag)
                     {
-                        byte[] value2 = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRINGARRAY);
-                        val = System.Text.Encoding.Default.GetString(value2);
-                        val1 = val.TrimEnd(new char[] { '\0' }).Split(new char[] { '\0' });
+                        byte[] data = Gur.Wow64RegistryKey.QueryRegValue(root, key, field, Gur.RegType.STRINGARRAY);
+                        val = System.Text.Encoding.Default.GetString(data);
+                        multiValue = val.TrimEnd(new char[] { '\0' }).Split(new char[] { '\0' });
                     }
                 }
 
@@ -183,7 +183,7 @@ namespace Rendavan.Environment
                 logger.Warning("getRegistryValueSZM exception occured: " + exception.Message);
                 throw exception;
             }
-            return val1;
+            return multiValue;
 
 		}//end method getRegistryValueSZM
 
