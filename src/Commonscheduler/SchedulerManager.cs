@@ -41,7 +41,7 @@ namespace Rendavan.Commonscheduler
 		private const string TASK = "Task";
 
 		//Instances
-		private RendavanLogger tl = RendavanLogger.Instance;
+		private RendavanLogger logger = RendavanLogger.Instance;
 		private EnvironmentManager em = EnvironmentManager.Instance;
 
 		//Variable Declaration
@@ -117,13 +117,13 @@ namespace Rendavan.Commonscheduler
 			string path = Rendavan.Environment.EnvironmentManager.InstallDirectory;
 			// The install directory is joined with no separator, so it must already end with one.
 			task = path + EXECUTABLE;
-			string recommended = "";
+			string searchMode = "";
 			string action = "";
 
             if (em.SchedulerSearchMode.Equals("RECOMMENDED"))
-                recommended = "R";
+                searchMode = "R";
             else if (em.SchedulerSearchMode.Equals("CRITICAL"))
-                recommended = "C";
+                searchMode = "C";
             else
                 throw new SchedulerException("Error saving Scheduler values!");
 
@@ -136,7 +136,7 @@ namespace Rendavan.Commonscheduler
 			else
                 throw new SchedulerException("Error saving Scheduler values!");
 
-			taskParameters = SEARCH_PARAMETER + recommended + ACTION_PARAMETER + action + " -scheduler";
+			taskParameters = SEARCH_PARAMETER + searchMode + ACTION_PARAMETER + action + " -scheduler";
 		}
 
 		#region Properties
@@ -163,22 +163,19 @@ namespace Rendavan.Commonscheduler
 		/// </summary>
 		private void ValidateMode()
 		{
-			int temp = 0;
 			// A fixed en-US culture makes upper-casing behave the same under every system
 			// language.
 			if(mode.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(modeValues.WEEKLY.ToString()))
 			{
-				temp = (int)modeValues.WEEKLY;
-				mode = temp.ToString();
+				mode = ((int)modeValues.WEEKLY).ToString();
 			}
 			else if(mode.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(modeValues.MONTHLY.ToString()))
 			{
-				temp = (int)modeValues.MONTHLY;
-				mode = temp.ToString();
+				mode = ((int)modeValues.MONTHLY).ToString();
 			}
 			else
 			{
-                tl.Severe("Scheduler Invalid Value! - ValidateMode");
+                logger.Severe("Scheduler Invalid Value! - ValidateMode");
 				throw new FormatException("Scheduler Invalid Value! - " + mode + " is not a valid value");
 			}
 		}
@@ -189,45 +186,37 @@ namespace Rendavan.Commonscheduler
 		/// </summary>
 		private void ConvertDayOfWeek()
 		{
-			int temp = 0;
 			if(dayOfTheWeek.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(daysOfTheWeek.SUNDAY.ToString()))
 			{
-				temp = (int)daysOfTheWeek.SUNDAY;
-				dayOfTheWeek = temp.ToString();
+				dayOfTheWeek = ((int)daysOfTheWeek.SUNDAY).ToString();
 			}
 			else if(dayOfTheWeek.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(daysOfTheWeek.MONDAY.ToString()))
 			{
-				temp = (int)daysOfTheWeek.MONDAY;
-				dayOfTheWeek = temp.ToString();
+				dayOfTheWeek = ((int)daysOfTheWeek.MONDAY).ToString();
 			}
 			else if(dayOfTheWeek.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(daysOfTheWeek.TUESDAY.ToString()))
 			{
-				temp = (int)daysOfTheWeek.TUESDAY;
-				dayOfTheWeek = temp.ToString();
+				dayOfTheWeek = ((int)daysOfTheWeek.TUESDAY).ToString();
 			}
 			else if(dayOfTheWeek.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(daysOfTheWeek.WEDNESDAY.ToString()))
 			{
-				temp = (int)daysOfTheWeek.WEDNESDAY;
-				dayOfTheWeek = temp.ToString();
+				dayOfTheWeek = ((int)daysOfTheWeek.WEDNESDAY).ToString();
 			}
 			else if(dayOfTheWeek.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(daysOfTheWeek.THURSDAY.ToString()))
 			{
-				temp = (int)daysOfTheWeek.THURSDAY;
-				dayOfTheWeek = temp.ToString();
+				dayOfTheWeek = ((int)daysOfTheWeek.THURSDAY).ToString();
 			}
 			else if(dayOfTheWeek.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(daysOfTheWeek.FRIDAY.ToString()))
 			{
-				temp = (int)daysOfTheWeek.FRIDAY;
-				dayOfTheWeek = temp.ToString();
+				dayOfTheWeek = ((int)daysOfTheWeek.FRIDAY).ToString();
 			}
 			else if(dayOfTheWeek.ToUpper(new System.Globalization.CultureInfo("en-US", false)).Equals(daysOfTheWeek.SATURDAY.ToString()))
 			{
-				temp = (int)daysOfTheWeek.SATURDAY;
-				dayOfTheWeek = temp.ToString();
+				dayOfTheWeek = ((int)daysOfTheWeek.SATURDAY).ToString();
 			}
 			else
 			{
-                tl.Severe("Scheduler Invalid Value! - ConvertDayOfWeek");
+                logger.Severe("Scheduler Invalid Value! - ConvertDayOfWeek");
 				throw new FormatException("Scheduler Invalid Value! - " + dayOfTheWeek + " is not a valid value");
 			}
 		}
@@ -294,7 +283,7 @@ namespace Rendavan.Commonscheduler
 			{
 				if(!this.ValidateRange(dayOfTheMonth, MIN_DAY_VALUE, MAX_DAY_VALUE))
                 {
-                    tl.Severe("Scheduler Invalid Value!");
+                    logger.Severe("Scheduler Invalid Value!");
 					throw new FormatException("Scheduler Invalid Value! - " + dayOfTheMonth + " is not in the range of " + MIN_DAY_VALUE + " and " + MAX_DAY_VALUE);
                 }
 
@@ -308,7 +297,7 @@ namespace Rendavan.Commonscheduler
 				this.ConvertDayOfWeek();
 				if(!this.ValidateRange(dayOfTheWeek, MIN_DAY_OF_WEEK_VALUE, MAX_DAY_OF_WEEK_VALUE))
                 {
-                    tl.Severe("Scheduler Invalid Value!");
+                    logger.Severe("Scheduler Invalid Value!");
 					throw new FormatException("Scheduler Invalid Value! - " + dayOfTheWeek + " is not in the range of " + MIN_DAY_OF_WEEK_VALUE + " and " + MAX_DAY_OF_WEEK_VALUE);
                 }
 			}
@@ -316,7 +305,7 @@ namespace Rendavan.Commonscheduler
 			//Validates the Run At Hour time.
 			if(!this.ValidateRange(hour, MIN_HOUR_VALUE, MAX_HOUR_VALUE))
             {
-                tl.Severe("Scheduler Invalid Value!");
+                logger.Severe("Scheduler Invalid Value!");
 				throw new FormatException("Scheduler Invalid Value! - " + hour + " is not in the range of " + MIN_HOUR_VALUE + " and " + MAX_HOUR_VALUE);
             }
 		}
@@ -334,7 +323,7 @@ namespace Rendavan.Commonscheduler
             {
                 this.em.SchedulerAbility = "NO";
                     
-                tl.Info("The scheduler values in RENDAVAN's registry keys are invalid. The scheduler will be disabled");
+                logger.Info("The scheduler values in RENDAVAN's registry keys are invalid. The scheduler will be disabled");
                     
                 try
                 {
@@ -343,7 +332,7 @@ namespace Rendavan.Commonscheduler
                 }                    
                 catch (Exception)
                 {
-                    tl.Severe("WARNING - The scheduler was disabled but Common Scheduler still has the old values.");
+                    logger.Severe("WARNING - The scheduler was disabled but Common Scheduler still has the old values.");
                 }
             }
         }
@@ -355,9 +344,9 @@ namespace Rendavan.Commonscheduler
         /// </summary>
 		public void Save()
 		{
-            tl.Info("Scheduler Manager Starts...");
+            logger.Info("Scheduler Manager Starts...");
 			
-            tl.Info("Obtaining information from the Enviroment Manager...");
+            logger.Info("Obtaining information from the Enviroment Manager...");
 			mode = em.SchedulerFrecuency;
 			dayOfTheMonth = em.SchedulerRunOn;
 			dayOfTheWeek = em.SchedulerRunOn;
@@ -378,22 +367,22 @@ namespace Rendavan.Commonscheduler
                 SchedulerParser.Logger = RendavanLogger.Instance.Logger;
 				
                 //Validation of the data using the extremes
-                tl.Info("Validating Starts...");
+                logger.Info("Validating Starts...");
                 this.Validate();
-                tl.Info("Validating Ends...");
+                logger.Info("Validating Ends...");
 				
 				//Creates and instance of the SchedulerParser Class
 				SchedulerParser sp = new SchedulerParser(APPLICATION_NAME);
 				
                 //Send the values to the SchedulerParser Class
-				tl.Info("Sending Values to the SchedulerParser...");
+				logger.Info("Sending Values to the SchedulerParser...");
                 sp.SetValues(mode, dayOfTheMonth, dayOfTheWeek, hour, minute, numMinutes, wakeFromSuspendHibernate, pre, preParameters, preShow,
 		            post, postParameters, postShow, task, taskParameters, taskShow, cPUPriority, 
 		            minDaysBetweenExecution, lastRunTimeHigh, lastRunTimeLow, nextRunTimeHigh, nextRunTimeLow, preRunAsUser, 
 		            runAsUser, postRunAsUser, schedulerAbility, schedulerPath);
 				
-                tl.Info("All values sent to SchedulerParser...");
-                tl.Info("Scheduler Manager ends...");
+                logger.Info("All values sent to SchedulerParser...");
+                logger.Info("Scheduler Manager ends...");
             }
 			catch(Exception)
 			{
