@@ -50,7 +50,7 @@ namespace Rendavan.Tests
 			Type settings = typeof(Rendavan.ConnectionSettings.ConnectionSettings);
 			settings.GetField("connectionList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Hashtable());
 			settings.GetField("user", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, em.User);
-			settings.GetField("pssword", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, em.Password);
+			settings.GetField("password", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, em.Password);
 		}
 
 		static string[] Ids(Update[] updates)

@@ -75,7 +75,7 @@ namespace Rendavan.ConnectionSettings
         /// <summary>
         /// 
         /// </summary>
-        private static string pssword = EnvironmentManager.Instance.Password.Trim();
+        private static string password = EnvironmentManager.Instance.Password.Trim();
         
         /// <summary>
         /// 
@@ -110,7 +110,7 @@ namespace Rendavan.ConnectionSettings
             catch (Exception)
             {
                 maxAttempts = 3;
-                logger.Logger.Log(LogLevel.WARNING, "Error ocurred reading from Environment Manager property HttpsPackageRetryLimit");
+                logger.Logger.Log(LogLevel.WARNING, "Error ocurred reading from Environment Manager property CSMaxAttempts");
             }
 
             try
@@ -126,7 +126,7 @@ namespace Rendavan.ConnectionSettings
                 
                     Telrevex.ConnectionSettings.ConnectionSettings cs = new Telrevex.ConnectionSettings.ConnectionSettings();
                     cs.Logger = logger.Logger;
-                    cs.Owner = (Form)(object)ResourceManager.MainFrame;
+                    cs.Owner = ResourceManager.MainFrame;
                     cs.DialogIcon = icon;
                     cs.DialogTitle = DIALOG_TITLE;
                     cs.DialogHeading = DIALOG_HEADING;
@@ -137,7 +137,7 @@ namespace Rendavan.ConnectionSettings
                     cs.DialogCancel = DIALOG_CANCEL;
                     cs.MaxFail = maxAttempts;
                     cs.User = user;
-                    cs.Password = pssword;
+                    cs.Password = password;
                     cs.UserAgent = EnvironmentManager.Instance.HTTPCustomHeader;
                     
                     csb = cs.GetConnectionForURL(url);
@@ -145,7 +145,7 @@ namespace Rendavan.ConnectionSettings
                     // the next host; they are saved to the environment only when the user asks to
                     // store them.
                     user = csb.User;
-                    pssword = csb.Password;
+                    password = csb.Password;
                     if (csb.StoreCredentials)
                     {
                         EnvironmentManager.Instance.User = csb.User;
