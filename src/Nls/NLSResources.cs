@@ -45,7 +45,7 @@ namespace Rendavan.Nls
 		private StringRepository translatedStrings = null;
 
 		private string activeLanguage = null;
-		private string lps = "";
+		private string languageForReadmeAndLicense = "";
 		
 		#endregion
 
@@ -77,7 +77,7 @@ namespace Rendavan.Nls
 				// same choice.
 				this.activeLanguage = langLoader.ActiveLanguage;
 				env.ActiveLanguage = langLoader.ActiveLanguage;
-				lps = langLoader.LanguageForReadmeAndLicense;
+				languageForReadmeAndLicense = langLoader.LanguageForReadmeAndLicense;
 			
 				// Must run after activeLanguage is set, since the translated file path is built
 				// from it.
@@ -172,8 +172,7 @@ namespace Rendavan.Nls
 		{
 			get 
 			{
-				string path = null;
-				path = resourcesDir + "\\" + translatedFolder + "\\" + activeLanguage + "\\" + "help\\" + env.HelpFileName;
+				string path = resourcesDir + "\\" + translatedFolder + "\\" + activeLanguage + "\\" + "help\\" + env.HelpFileName;
 				
 				if(File.Exists(path))
 					return path;
@@ -194,7 +193,7 @@ namespace Rendavan.Nls
 		{
 			get
 			{
-				return lps;
+				return languageForReadmeAndLicense;
 			}
 		}
 		#endregion
@@ -235,8 +234,8 @@ namespace Rendavan.Nls
 				}
 				reader.Close();
 
-				string aux = null;
-				string aux2 = null;
+				string name = null;
+				string placeholder = null;
 				// Finds placeholders like {Name}; the untranslated string with that name replaces
 				// the placeholder.
 				MatchCollection matches = Regex.Matches(sb.ToString(), "{\\S*}");
@@ -244,10 +243,10 @@ namespace Rendavan.Nls
 				result = sb.ToString();
 				foreach(Match m in matches)
 				{
-					aux2 = m.Value;
-					if((aux2.Length - 2) > 0)
-						aux = aux2.Substring(1, aux2.Length -2);
-					result = result.Replace(aux2, this.NoTranslatedStrings[aux]);
+					placeholder = m.Value;
+					if((placeholder.Length - 2) > 0)
+						name = placeholder.Substring(1, placeholder.Length -2);
+					result = result.Replace(placeholder, this.NoTranslatedStrings[name]);
 				}
 			} 
 			catch (Exception ex) 
