@@ -74,7 +74,7 @@ namespace Rendavan.Tests
 				PickList list = new PickList(found, new EventHandler[] { delegate { }, delegate { }, delegate { } }, PickList.PickListMode.NORMAL);
 				list.SetActions(new EventHandler[] { delegate { }, delegate { }, delegate { } });
 				Assert.NotEqual(IntPtr.Zero, list.Handle);
-				Tab tab = (Tab)typeof(PickList).GetField("tab1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+				Tab tab = (Tab)typeof(PickList).GetField("criticalupdates", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
 				UpdatePanel[] rows = tab.UpdatesList.Cast<UpdatePanel>().ToArray();
 				Control hide = (Control)typeof(UpdatePanel).GetField("hide", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rows[0]);
 

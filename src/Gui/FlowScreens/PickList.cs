@@ -19,16 +19,16 @@ namespace Rendavan.Gui.FlowScreens {
 		#region Variables
 		public enum PickListMode { NORMAL, DEFER };
 		private RendavanLogger logger = RendavanLogger.Instance;
-		private Tab tab1;
+		private Tab criticalupdates;
 		private SUButton next;
 		private SUTabControl tabcontrol;
 		private SUButton cancel;
 		private TabPage optionaltab;
-		private Tab tab2;
-		private Tab tab3;
+		private Tab recommendedupdates;
+		private Tab optionalupdates;
 		private TabPage recommendedtab;
 		private TabPage criticaltab;
-		private Tab tab4;
+		private Tab extraupdates;
 		private TabPage extratab;
 		private SULabel heading;
 		private SULabel disksize;
@@ -39,9 +39,9 @@ namespace Rendavan.Gui.FlowScreens {
 		private Hashtable corequired = null;
 		private ArrayList updatelist = null;
 		private Hashtable updatehash = null;
-		private ImageList imageList1;
-		private PictureBox pictureBox1;
-		private RichTextBox richTextBox1;
+		private ImageList tabimages;
+		private PictureBox extrasimage;
+		private RichTextBox extrastext;
 		private bool displayExtrasPromoText;
 		#endregion
 
@@ -54,9 +54,9 @@ namespace Rendavan.Gui.FlowScreens {
 			AdjustComponent();
 			// The caller's handlers are copied and RemoveCoreqs is appended, so each tab gets the
 			// caller's actions plus dependent removal.
-			ArrayList wudList = new ArrayList(eh);
-			wudList.Add(new EventHandler(RemoveCoreqs));
-			SetUpdateActions((EventHandler[])wudList.ToArray(typeof(EventHandler)));
+			ArrayList handlers = new ArrayList(eh);
+			handlers.Add(new EventHandler(RemoveCoreqs));
+			SetUpdateActions((EventHandler[])handlers.ToArray(typeof(EventHandler)));
 			SetUpdates(false);
 		}
 
@@ -66,9 +66,9 @@ namespace Rendavan.Gui.FlowScreens {
 			this.displayExtrasPromoText = false;
 			InitializeComponent();
 			AdjustComponent();
-			ArrayList wudList = new ArrayList(eh);
-			wudList.Add(new EventHandler(RemoveCoreqs));
-			SetUpdateActions((EventHandler[])wudList.ToArray(typeof(EventHandler)));
+			ArrayList handlers = new ArrayList(eh);
+			handlers.Add(new EventHandler(RemoveCoreqs));
+			SetUpdateActions((EventHandler[])handlers.ToArray(typeof(EventHandler)));
 			SetUpdates(true);
 		}
 		#endregion
@@ -76,20 +76,20 @@ namespace Rendavan.Gui.FlowScreens {
 		private void InitializeComponent() {
 			this.disksize = new SULabel();
 			this.criticaltab = new TabPage();
-			this.tab1 = new Tab();
+			this.criticalupdates = new Tab();
 			this.recommendedtab = new TabPage();
-			this.tab2 = new Tab();
-			this.tab3 = new Tab();
-			this.tab4 = new Tab(SeverityType.EXTRA);
+			this.recommendedupdates = new Tab();
+			this.optionalupdates = new Tab();
+			this.extraupdates = new Tab(SeverityType.EXTRA);
 			this.optionaltab = new TabPage();
 			this.extratab = new TabPage();
 			this.cancel = new SUButton();
 			this.tabcontrol = new SUTabControl();
 			this.next = new SUButton();
 			this.heading = new SULabel();
-			this.imageList1 = new ImageList();
-			this.pictureBox1 = new PictureBox();
-			this.richTextBox1 = new RichTextBox();
+			this.tabimages = new ImageList();
+			this.extrasimage = new PictureBox();
+			this.extrastext = new RichTextBox();
 			this.criticaltab.SuspendLayout();
 			this.recommendedtab.SuspendLayout();
 			this.optionaltab.SuspendLayout();
@@ -98,25 +98,25 @@ namespace Rendavan.Gui.FlowScreens {
 			this.SuspendLayout();
 
 			//
-			// pictureBox1
+			// extrasimage
 			//
-			pictureBox1.Image = new Bitmap(ResourceManager.Extra);
-			pictureBox1.Location = new Point(22, 40);
-			pictureBox1.Name = "pictureBox1";
-			pictureBox1.Size = new Size(24, 12);
-			pictureBox1.TabIndex = 8;
+			extrasimage.Image = new Bitmap(ResourceManager.Extra);
+			extrasimage.Location = new Point(22, 40);
+			extrasimage.Name = "extrasimage";
+			extrasimage.Size = new Size(24, 12);
+			extrasimage.TabIndex = 8;
 			//
-			// richTextBox1
+			// extrastext
 			//
-			richTextBox1.BorderStyle = BorderStyle.None;
-			richTextBox1.Cursor = System.Windows.Forms.Cursors.Default;
-			richTextBox1.Font = System.Windows.Forms.SystemInformation.MenuFont;
-			richTextBox1.ForeColor = System.Drawing.SystemColors.MenuText;
-			richTextBox1.Location = new Point(50, 40);
-			richTextBox1.Name = "richTextBox1";
-			richTextBox1.Size = new Size(434, 17);
-			richTextBox1.TabIndex = 9;
-			richTextBox1.Text = "Extras";
+			extrastext.BorderStyle = BorderStyle.None;
+			extrastext.Cursor = System.Windows.Forms.Cursors.Default;
+			extrastext.Font = System.Windows.Forms.SystemInformation.MenuFont;
+			extrastext.ForeColor = System.Drawing.SystemColors.MenuText;
+			extrastext.Location = new Point(50, 40);
+			extrastext.Name = "extrastext";
+			extrastext.Size = new Size(434, 17);
+			extrastext.TabIndex = 9;
+			extrastext.Text = "Extras";
 			//
 			// disksize
 			//
@@ -130,62 +130,62 @@ namespace Rendavan.Gui.FlowScreens {
 			//
 			// criticaltab
 			//
-			this.criticaltab.Controls.Add(this.tab1);
+			this.criticaltab.Controls.Add(this.criticalupdates);
 			this.criticaltab.Location = new Point(4, 22);
 			this.criticaltab.Name = "criticaltab";
 			this.criticaltab.Size = new Size(467, 262);
 			this.criticaltab.TabIndex = 0;
 			this.criticaltab.Text = "Critical Updates (0)";
 			//
-			// tab1
+			// criticalupdates
 			//
-			this.tab1.BackColor = System.Drawing.SystemColors.Window;
-			this.tab1.Dock = DockStyle.Fill;
-			this.tab1.Location = new Point(0, 0);
-			this.tab1.Name = "tab1";
-			this.tab1.Size = new Size(467, 262);
-			this.tab1.TabIndex = 0;
-			this.tab1.TabName = "?????";
+			this.criticalupdates.BackColor = System.Drawing.SystemColors.Window;
+			this.criticalupdates.Dock = DockStyle.Fill;
+			this.criticalupdates.Location = new Point(0, 0);
+			this.criticalupdates.Name = "criticalupdates";
+			this.criticalupdates.Size = new Size(467, 262);
+			this.criticalupdates.TabIndex = 0;
+			this.criticalupdates.TabName = "?????";
 			//
 			// recommendedtab
 			//
-			this.recommendedtab.Controls.Add(this.tab2);
+			this.recommendedtab.Controls.Add(this.recommendedupdates);
 			this.recommendedtab.Location = new Point(4, 22);
 			this.recommendedtab.Name = "recommendedtab";
 			this.recommendedtab.Size = new Size(467, 300);
 			this.recommendedtab.TabIndex = 1;
 			this.recommendedtab.Text = "Recommended Updates (0)";
 			//
-			// tab2
+			// recommendedupdates
 			//
-			this.tab2.Dock = DockStyle.Fill;
-			this.tab2.Location = new Point(0, 0);
-			this.tab2.Name = "tab2";
-			this.tab2.Size = new Size(467, 300);
-			this.tab2.TabIndex = 0;
-			this.tab2.TabName = "?????";
+			this.recommendedupdates.Dock = DockStyle.Fill;
+			this.recommendedupdates.Location = new Point(0, 0);
+			this.recommendedupdates.Name = "recommendedupdates";
+			this.recommendedupdates.Size = new Size(467, 300);
+			this.recommendedupdates.TabIndex = 0;
+			this.recommendedupdates.TabName = "?????";
 			//
-			// tab3
+			// optionalupdates
 			//
-			this.tab3.Dock = DockStyle.Fill;
-			this.tab3.Location = new Point(0, 0);
-			this.tab3.Name = "tab3";
-			this.tab3.Size = new Size(467, 300);
-			this.tab3.TabIndex = 0;
-			this.tab3.TabName = "?????";
+			this.optionalupdates.Dock = DockStyle.Fill;
+			this.optionalupdates.Location = new Point(0, 0);
+			this.optionalupdates.Name = "optionalupdates";
+			this.optionalupdates.Size = new Size(467, 300);
+			this.optionalupdates.TabIndex = 0;
+			this.optionalupdates.TabName = "?????";
 			//
-			//	tab4
+			//	extraupdates
 			//
-			this.tab4.Dock = DockStyle.Fill;
-			this.tab4.Location = new Point(0, 0);
-			this.tab4.Name = "tab4";
-			this.tab4.Size = new Size(467, 300);
-			this.tab4.TabIndex = 0;
-			this.tab4.TabName = "?????";
+			this.extraupdates.Dock = DockStyle.Fill;
+			this.extraupdates.Location = new Point(0, 0);
+			this.extraupdates.Name = "extraupdates";
+			this.extraupdates.Size = new Size(467, 300);
+			this.extraupdates.TabIndex = 0;
+			this.extraupdates.TabName = "?????";
 			//
 			// optionaltab
 			//
-			this.optionaltab.Controls.Add(this.tab3);
+			this.optionaltab.Controls.Add(this.optionalupdates);
 			this.optionaltab.Location = new Point(4, 22);
 			this.optionaltab.Name = "optionaltab";
 			this.optionaltab.Size = new Size(467, 300);
@@ -194,7 +194,7 @@ namespace Rendavan.Gui.FlowScreens {
 			//
 			// extraTab
 			//
-			this.extratab.Controls.Add(this.tab4);
+			this.extratab.Controls.Add(this.extraupdates);
 			this.extratab.Location = new Point(4, 22);
 			this.extratab.Name = "extratab";
 			this.extratab.Size = new Size(467, 300);
@@ -209,12 +209,12 @@ namespace Rendavan.Gui.FlowScreens {
 			this.cancel.TabIndex = 5;
 			this.cancel.Text = "Cancel";
 			//
-			// imageList1
+			// tabimages
 			//
-			this.imageList1.ColorDepth = ColorDepth.Depth8Bit;
-			this.imageList1.ImageSize = new Size(24, 14);
-			this.imageList1.Images.Add(new Bitmap(ResourceManager.ExtraPadded));
-			this.imageList1.TransparentColor = System.Drawing.Color.White;
+			this.tabimages.ColorDepth = ColorDepth.Depth8Bit;
+			this.tabimages.ImageSize = new Size(24, 14);
+			this.tabimages.Images.Add(new Bitmap(ResourceManager.ExtraPadded));
+			this.tabimages.TransparentColor = System.Drawing.Color.White;
 			//
 			// tabcontrol
 			//
@@ -228,7 +228,7 @@ namespace Rendavan.Gui.FlowScreens {
 			this.tabcontrol.HotTrack = true;
 			this.tabcontrol.Location = new Point(15, 72);
 			this.tabcontrol.Multiline = false;
-			this.tabcontrol.ImageList = imageList1;
+			this.tabcontrol.ImageList = tabimages;
 			this.tabcontrol.Name = "tabcontrol";
 			this.tabcontrol.SelectedIndex = 0;
 			this.tabcontrol.Size = new Size(475, 288);
@@ -272,10 +272,10 @@ namespace Rendavan.Gui.FlowScreens {
 		private void AdjustComponent() {
 			SetNLSTexts();
 			next.Enabled = false;
-			tab1.SetDiskHandler(new EventHandler(DiskCheck));
-			tab2.SetDiskHandler(new EventHandler(DiskCheck));
-			tab3.SetDiskHandler(new EventHandler(DiskCheck));
-			tab4.SetDiskHandler(new EventHandler(DiskCheck));
+			criticalupdates.SetDiskHandler(new EventHandler(DiskCheck));
+			recommendedupdates.SetDiskHandler(new EventHandler(DiskCheck));
+			optionalupdates.SetDiskHandler(new EventHandler(DiskCheck));
+			extraupdates.SetDiskHandler(new EventHandler(DiskCheck));
 			next.Size = Tools.GetLineSize(next);
 			cancel.Size = Tools.GetLineSize(cancel);
 			this.Resize += new EventHandler(PickList_Resize);
@@ -292,22 +292,22 @@ namespace Rendavan.Gui.FlowScreens {
 			string ad = ResourceManager.GetString("EXTRAS_AD");
 			int length = text.Length;
 			int startSel = 0;
-			this.richTextBox1.Text = text;
+			this.extrastext.Text = text;
 			// The title is made bold and the appended ad text regular; each selection is reset to
 			// 0,0 afterwards so no text stays highlighted.
-			this.richTextBox1.Select(startSel, length);
-			this.richTextBox1.SelectionFont = new Font(this.richTextBox1.Font, FontStyle.Bold);
-			this.richTextBox1.Select(0, 0);
+			this.extrastext.Select(startSel, length);
+			this.extrastext.SelectionFont = new Font(this.extrastext.Font, FontStyle.Bold);
+			this.extrastext.Select(0, 0);
 			length = ad.Length;
-			startSel = this.richTextBox1.Text.Length;
-			this.richTextBox1.AppendText(ad);
-			this.richTextBox1.Select(startSel, length);
-			this.richTextBox1.SelectionFont = new Font(this.richTextBox1.Font, FontStyle.Regular);
-			this.richTextBox1.Select(0, 0);
-			tab1.TabName = "CRITICAL_TAB_TEXT";
-			tab2.TabName = "RECOMMENDED_TAB_TEXT";
-			tab3.TabName = "OPTIONAL_TAB_TEXT";
-			tab4.TabName = "EXTRA_TAB_TEXT";
+			startSel = this.extrastext.Text.Length;
+			this.extrastext.AppendText(ad);
+			this.extrastext.Select(startSel, length);
+			this.extrastext.SelectionFont = new Font(this.extrastext.Font, FontStyle.Regular);
+			this.extrastext.Select(0, 0);
+			criticalupdates.TabName = "CRITICAL_TAB_TEXT";
+			recommendedupdates.TabName = "RECOMMENDED_TAB_TEXT";
+			optionalupdates.TabName = "OPTIONAL_TAB_TEXT";
+			extraupdates.TabName = "EXTRA_TAB_TEXT";
 			next.Text = ResourceManager.GetString("NEXT_TEXT");
 			cancel.Text = ResourceManager.GetString("CANCEL_TEXT");
 			disksize.Text = ResourceManager.GetString("SELECTED_UPDATES_TEXT", "0", Tools.GetByteSize(0));
@@ -321,10 +321,10 @@ namespace Rendavan.Gui.FlowScreens {
 			if (displayExtrasPromoText)
 			{
 				y += Tools.ArrangeItem(heading, y, 0);
-				this.pictureBox1.Location = new Point(this.pictureBox1.Location.X, y);
-				this.richTextBox1.Location = new Point(this.pictureBox1.Location.X + this.pictureBox1.Width + 5, this.pictureBox1.Location.Y - 1);
+				this.extrasimage.Location = new Point(this.extrasimage.Location.X, y);
+				this.extrastext.Location = new Point(this.extrasimage.Location.X + this.extrasimage.Width + 5, this.extrasimage.Location.Y - 1);
 				AdjustExtrasPromoTextSize();
-				y += this.richTextBox1.Height + 2;
+				y += this.extrastext.Height + 2;
 			}
 			else
 			{
@@ -347,8 +347,8 @@ namespace Rendavan.Gui.FlowScreens {
 		{
 			// Width matches the heading's width of Width - 41, less the icon and its 5-pixel gap,
 			// so the promo text lines up with the heading.
-			this.richTextBox1.Width = this.Width - 41 - (this.pictureBox1.Width + 5);
-			Tools.ArrangeItem(this.richTextBox1, this.richTextBox1.Location.Y, 5);
+			this.extrastext.Width = this.Width - 41 - (this.extrasimage.Width + 5);
+			Tools.ArrangeItem(this.extrastext, this.extrastext.Location.Y, 5);
 		}
 
 		private void DiskCheck(object sender, EventArgs args) {
@@ -356,12 +356,12 @@ namespace Rendavan.Gui.FlowScreens {
 			long size = 0;
 			// Counts and sizes cover only the first three tabs; extra updates never change the
 			// total shown or enable Next.
-			updates += tab1.UpdatesCheckedCount;
-			updates += tab2.UpdatesCheckedCount;
-			updates += tab3.UpdatesCheckedCount;
-			size += tab1.UpdatesSize;
-			size += tab2.UpdatesSize;
-			size += tab3.UpdatesSize;
+			updates += criticalupdates.UpdatesCheckedCount;
+			updates += recommendedupdates.UpdatesCheckedCount;
+			updates += optionalupdates.UpdatesCheckedCount;
+			size += criticalupdates.UpdatesSize;
+			size += recommendedupdates.UpdatesSize;
+			size += optionalupdates.UpdatesSize;
 			disksize.Text = ResourceManager.GetString("SELECTED_UPDATES_TEXT", updates + "", Tools.GetByteSize(size));
 
 			if (updates == 0) {
@@ -370,24 +370,24 @@ namespace Rendavan.Gui.FlowScreens {
 				next.Enabled = true;
 			}
 
-			criticaltab.Text = tab1.TabName;
-			recommendedtab.Text = tab2.TabName;
-			optionaltab.Text = tab3.TabName;
-			extratab.Text = tab4.TabName;
+			criticaltab.Text = criticalupdates.TabName;
+			recommendedtab.Text = recommendedupdates.TabName;
+			optionaltab.Text = optionalupdates.TabName;
+			extratab.Text = extraupdates.TabName;
 			// Runs after each change; once every tab, extras included, is empty the screen hands
 			// control back through the third action handler. That handler must have been set
 			// through SetActions before any update is removed.
-			if (tab1.UpdateDetails.Length + tab2.UpdateDetails.Length + tab3.UpdateDetails.Length + tab4.UpdateDetails.Length == 0) {
+			if (criticalupdates.UpdateDetails.Length + recommendedupdates.UpdateDetails.Length + optionalupdates.UpdateDetails.Length + extraupdates.UpdateDetails.Length == 0) {
 				// All updates uninstalled, go back to main!
 				this.Invoke(emptypicklist);
 			}
 		}
 
 		private void SetUpdateActions(EventHandler[] eh) {
-			tab1.SetActions(eh);
-			tab2.SetActions(eh);
-			tab3.SetActions(eh);
-			tab4.SetActions(eh);
+			criticalupdates.SetActions(eh);
+			recommendedupdates.SetActions(eh);
+			optionalupdates.SetActions(eh);
+			extraupdates.SetActions(eh);
 		}
 
 		private void SetUpdates(bool details) {
@@ -396,16 +396,16 @@ namespace Rendavan.Gui.FlowScreens {
 					foreach (UpdateDetails ud in updatedetails) {
 						switch (ud.Update.Package.Severity.Type) {
 							case SeverityType.CRITICAL :
-								tab1.AddUpdate(ud);
+								criticalupdates.AddUpdate(ud);
 								break;
 							case SeverityType.RECOMMENDED :
-								tab2.AddUpdate(ud);
+								recommendedupdates.AddUpdate(ud);
 								break;
 							case SeverityType.OPTIONAL :
-								tab3.AddUpdate(ud);
+								optionalupdates.AddUpdate(ud);
 								break;
 							case SeverityType.EXTRA :
-								tab4.AddUpdate(ud);
+								extraupdates.AddUpdate(ud);
 								break;
 						}
 					}
@@ -415,16 +415,16 @@ namespace Rendavan.Gui.FlowScreens {
 					foreach (Update up in updatearray) {
 						switch (up.Package.Severity.Type) {
 							case SeverityType.CRITICAL :
-								tab1.AddUpdate(up);
+								criticalupdates.AddUpdate(up);
 								break;
 							case SeverityType.RECOMMENDED :
-								tab2.AddUpdate(up);
+								recommendedupdates.AddUpdate(up);
 								break;
 							case SeverityType.OPTIONAL :
-								tab3.AddUpdate(up);
+								optionalupdates.AddUpdate(up);
 								break;
 							case SeverityType.EXTRA :
-								tab4.AddUpdate(up);
+								extraupdates.AddUpdate(up);
 								break;
 						}
 					}
@@ -432,23 +432,23 @@ namespace Rendavan.Gui.FlowScreens {
 			}
 			// Lets each tab refresh its checked count and size for the preselected state before
 			// Next is first enabled.
-			tab1.CheckUpdate(this, EventArgs.Empty);
-			tab2.CheckUpdate(this, EventArgs.Empty);
-			tab3.CheckUpdate(this, EventArgs.Empty);
-			if (tab1.UpdatesCheckedCount > 0 || tab2.UpdatesCheckedCount > 0 || tab3.UpdatesCheckedCount > 0) {
+			criticalupdates.CheckUpdate(this, EventArgs.Empty);
+			recommendedupdates.CheckUpdate(this, EventArgs.Empty);
+			optionalupdates.CheckUpdate(this, EventArgs.Empty);
+			if (criticalupdates.UpdatesCheckedCount > 0 || recommendedupdates.UpdatesCheckedCount > 0 || optionalupdates.UpdatesCheckedCount > 0) {
 				next.Enabled = true;
 			}
 
-			criticaltab.Text = tab1.TabName;
-			recommendedtab.Text = tab2.TabName;
-			optionaltab.Text = tab3.TabName;
-			extratab.Text = tab4.TabName;
+			criticaltab.Text = criticalupdates.TabName;
+			recommendedtab.Text = recommendedupdates.TabName;
+			optionaltab.Text = optionalupdates.TabName;
+			extratab.Text = extraupdates.TabName;
 			// The extras banner is only shown when the extras tab was added in NORMAL mode with
 			// extras enabled and it actually holds updates.
-			if ((tab4.UpdateCount > 0) && (tabcontrol.Contains(this.extratab))) {
+			if ((extraupdates.UpdateCount > 0) && (tabcontrol.Contains(this.extratab))) {
 				this.extratab.ImageIndex = 0;
-				this.Controls.Add(this.pictureBox1);
-				this.Controls.Add(this.richTextBox1);
+				this.Controls.Add(this.extrasimage);
+				this.Controls.Add(this.extrastext);
 				this.displayExtrasPromoText = true;
 				this.ArrangeItems();
 			}
@@ -459,16 +459,16 @@ namespace Rendavan.Gui.FlowScreens {
 		/// updates exist, otherwise Cancel does.
 		/// </summary>
 		public void SetFocusScreen() {
-			if (tab1.ValidUpdatesCount > 0) {
+			if (criticalupdates.ValidUpdatesCount > 0) {
 				tabcontrol.SelectedIndex = 0;
 				next.Focus();
-			} else if (tab2.ValidUpdatesCount > 0) {
+			} else if (recommendedupdates.ValidUpdatesCount > 0) {
 				tabcontrol.SelectedIndex = 1;
 				cancel.Focus();
-			} else if (tab3.ValidUpdatesCount > 0) {
+			} else if (optionalupdates.ValidUpdatesCount > 0) {
 				tabcontrol.SelectedIndex = 2;
 				cancel.Focus();
-			} else if (tab4.ValidUpdatesCount > 0) {
+			} else if (extraupdates.ValidUpdatesCount > 0) {
 				tabcontrol.SelectedIndex = 3;
 				cancel.Focus();
 			}
@@ -487,10 +487,10 @@ namespace Rendavan.Gui.FlowScreens {
 		#endregion Implementation of FocusScreen
 
 		#region Property methods
-		public UpdateDetails[] CriticalDetails { get { return tab1.UpdateDetails; } }
-		public UpdateDetails[] RecommendedDetails { get { return tab2.UpdateDetails; } }
-		public UpdateDetails[] OptionalDetails { get { return tab3.UpdateDetails; } }
-		public UpdateDetails[] ExtraDetails {get {return tab4.UpdateDetails;}}
+		public UpdateDetails[] CriticalDetails { get { return criticalupdates.UpdateDetails; } }
+		public UpdateDetails[] RecommendedDetails { get { return recommendedupdates.UpdateDetails; } }
+		public UpdateDetails[] OptionalDetails { get { return optionalupdates.UpdateDetails; } }
+		public UpdateDetails[] ExtraDetails {get {return extraupdates.UpdateDetails;}}
 		/// <summary>
 		/// Builds fresh lookup tables on every read and clears them afterwards, so callers must not
 		/// rely on corequired, updatehash or updatelist between calls.
@@ -499,9 +499,9 @@ namespace Rendavan.Gui.FlowScreens {
 			get {
 				updatehash = new Hashtable();
 				updatelist = new ArrayList();
-				updatelist.AddRange(tab1.UpdatesList);
-				updatelist.AddRange(tab2.UpdatesList);
-				updatelist.AddRange(tab3.UpdatesList);
+				updatelist.AddRange(criticalupdates.UpdatesList);
+				updatelist.AddRange(recommendedupdates.UpdatesList);
+				updatelist.AddRange(optionalupdates.UpdatesList);
 				foreach (UpdatePanel up in updatelist)
 					if (up.ValidUpdate)
 						updatehash[up.Update.Id] = up;
@@ -556,17 +556,17 @@ namespace Rendavan.Gui.FlowScreens {
 		private string FindID(string name_version) {
 			string id = "";
 			IEnumerator enumerator = updatehash.Values.GetEnumerator();
-			bool tmp = false;
-			while (!tmp && enumerator.MoveNext()) {
+			bool found = false;
+			while (!found && enumerator.MoveNext()) {
 				UpdatePanel up = (UpdatePanel)enumerator.Current;
 				if ((up.Update.Package.Name + up.Update.Package.Version).Equals(name_version)) {
 					id = up.Update.Id;
-					tmp = true;
+					found = true;
 				}
 			}
 			// A missing co-requisite is only logged; the caller still stores the empty id and that
 			// package's size is left out.
-			if (!tmp)
+			if (!found)
 				logger.Severe("The ID for " + name_version + " could not be fould!");
 			return id;
 		}
@@ -583,9 +583,9 @@ namespace Rendavan.Gui.FlowScreens {
 
 			updatehash = new Hashtable();
 			updatelist = new ArrayList();
-			updatelist.AddRange(tab1.UpdatesList);
-			updatelist.AddRange(tab2.UpdatesList);
-			updatelist.AddRange(tab3.UpdatesList);
+			updatelist.AddRange(criticalupdates.UpdatesList);
+			updatelist.AddRange(recommendedupdates.UpdatesList);
+			updatelist.AddRange(optionalupdates.UpdatesList);
 			foreach (UpdatePanel tup in updatelist)
 				if (tup.ValidUpdate)
 					updatehash[tup.Update.Id] = tup;
@@ -627,16 +627,16 @@ namespace Rendavan.Gui.FlowScreens {
 				if (up == null)
 					continue;
 				// Extra updates have no case, so dependents on the extras tab are not removed;
-				// tab4 is also never scanned for dependents.
+				// extraupdates is also never scanned for dependents.
 				switch (up.Update.Package.Severity.Type) {
 					case SeverityType.CRITICAL :
-						tab1.RemovePackage(up);
+						criticalupdates.RemovePackage(up);
 						break;
 					case SeverityType.RECOMMENDED :
-						tab2.RemovePackage(up);
+						recommendedupdates.RemovePackage(up);
 						break;
 					case SeverityType.OPTIONAL :
-						tab3.RemovePackage(up);
+						optionalupdates.RemovePackage(up);
 						break;
 				}
 			}
