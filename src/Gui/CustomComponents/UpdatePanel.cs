@@ -363,21 +363,21 @@ namespace Rendavan.Gui.CustomComponents
 					}
 				}
 				
-				// x1 tracks the right edge of the link row so far. Each further link goes 10 px to
+				// linksRight tracks the right edge of the link row so far. Each further link goes 10 px to
 				// its right if it fits, otherwise onto a new line at x.
-				int x1 = x+details.Width;
+				int linksRight = x+details.Width;
 				details.Location = new Point(x,y);
 				if(license)
 				{
-					if(x1+10+this.license.Width < properties.Width)
+					if(linksRight+10+this.license.Width < properties.Width)
 					{
-						this.license.Location = new Point(x1+10, y);
-						x1 += 10 + this.license.Width;
+						this.license.Location = new Point(linksRight+10, y);
+						linksRight += 10 + this.license.Width;
 						if(pickList)
 						{
-							if(x1+10+hide.Width < properties.Width)
+							if(linksRight+10+hide.Width < properties.Width)
 							{
-								hide.Location = new Point(x1+10,y);
+								hide.Location = new Point(linksRight+10,y);
 								y+= hide.Height;
 							}
 							else
@@ -395,13 +395,13 @@ namespace Rendavan.Gui.CustomComponents
 					else
 					{
 						y+=details.Height;
-						x1 = x + this.license.Width;
+						linksRight = x + this.license.Width;
 						this.license.Location = new Point(x,y);						
 						if(pickList)
 						{
-							if(x1+10+hide.Width < properties.Width)
+							if(linksRight+10+hide.Width < properties.Width)
 							{
-								hide.Location = new Point(x1+10,y);
+								hide.Location = new Point(linksRight+10,y);
 								y+= hide.Height;
 							}
 							else
@@ -420,9 +420,9 @@ namespace Rendavan.Gui.CustomComponents
 				else if(pickList)
 				{
 
-					if(x1+10+hide.Width < properties.Width)
+					if(linksRight+10+hide.Width < properties.Width)
 					{
-						hide.Location = new Point(x1+10,y);
+						hide.Location = new Point(linksRight+10,y);
 						y+= hide.Height;
 					}
 					else

@@ -525,12 +525,12 @@ namespace Rendavan.Gui.CustomComponents
 			
 			// Pick-list updates show the defer checkbox instead of a status label, so status width
 			// is ignored when deciding the layout.
-			bool pl = updatedetails.Update.Status.Equals(Rendavan.Beans.UpdateStatus.PICK_LIST);
-			bool l = updatedetails.Update.LicenseAvailable;
+			bool pickList = updatedetails.Update.Status.Equals(Rendavan.Beans.UpdateStatus.PICK_LIST);
+			bool licenseAvailable = updatedetails.Update.LicenseAvailable;
 			
 			//If can't accomodate 3+ things in a column, then 1+1+3
 			if (manufacturer.Width + version.Width + 20 > properties.Width ||
-				size.Width + (pl?0:status.Width) + 20 > properties.Width)
+				size.Width + (pickList?0:status.Width) + 20 > properties.Width)
 			{
 				manufacturer.Location = new System.Drawing.Point(x, y);
 				y+= manufacturer.Height; 
@@ -541,7 +541,7 @@ namespace Rendavan.Gui.CustomComponents
 				size.Location = new System.Drawing.Point(x, y);
 				y+= size.Height;
 				
-				if (!pl)
+				if (!pickList)
 				{
 					status.Location = new System.Drawing.Point(x, y);
 					y+= status.Height;
@@ -562,7 +562,7 @@ namespace Rendavan.Gui.CustomComponents
 				status.Location = new System.Drawing.Point(x + size.Width + 10, y);
 				y+=size.Height;
 				
-				if (pl) //no status ,so compensate
+				if (pickList) //no status ,so compensate
 				{
 					defer.Location = new System.Drawing.Point(x, y);
 					y+=defer.Height;
@@ -576,7 +576,7 @@ namespace Rendavan.Gui.CustomComponents
 				int nextdetails = x + details.Width;
 				details.Location = new System.Drawing.Point(x, y);
 				
-				if (l) //if abailable, later.
+				if (licenseAvailable) //if abailable, later.
 				{
 					// License goes next to details when it fits after a 10 pixel gap; otherwise it
 					// wraps onto its own line below.

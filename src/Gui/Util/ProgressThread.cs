@@ -172,8 +172,7 @@ namespace Rendavan.Gui.Util
 			logger.Info("GUI -- Reporting progress for the Search");
 
 			//creates and starts a thread in charge of the progress interval
-			ThreadStart ts1 = new ThreadStart(ReportHelloProgress);
-			helloprogressthread = new Thread(ts1);
+			helloprogressthread = new Thread(new ThreadStart(ReportHelloProgress));
 			helloprogressthread.Name = "GUIHelloThread";
 
 			bool connectionOk = false;
@@ -230,8 +229,7 @@ namespace Rendavan.Gui.Util
 				bool error = false;
 
 				//creates and starts a thread in charge of the progress interval
-				ThreadStart ts2 = new ThreadStart(ReportSearchProgress);
-				listprogressthread = new Thread(ts2);
+				listprogressthread = new Thread(new ThreadStart(ReportSearchProgress));
 				listprogressthread.Name = "GUISearchThread";
 
 				this.processfinished = false;
@@ -467,8 +465,7 @@ namespace Rendavan.Gui.Util
 			}
 
 			//Creates and starts a thread in charge of the progress interval
-			ThreadStart ts3 = new ThreadStart(ReportInstallProgress);
-			installthread = new Thread(ts3);
+			installthread = new Thread(new ThreadStart(ReportInstallProgress));
 			installthread.Name = "GUIInstallThread";
 
 			try
@@ -644,8 +641,7 @@ namespace Rendavan.Gui.Util
 			currentstep = 2;
 
 			//Creates and starts a thread in charge of the progress interval
-			ThreadStart ts4 = new ThreadStart(ReportDeferredInstallProgress);
-			installthread = new Thread(ts4);
+			installthread = new Thread(new ThreadStart(ReportDeferredInstallProgress));
 			installthread.Name = "GUIInstallDeferredThread";
 
 			try 
