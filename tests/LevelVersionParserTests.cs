@@ -44,7 +44,7 @@ namespace Rendavan.Tests
 		[InlineData("23*D", "2373ABC", false)]
 		public void SupportedSystemPatternsMatchPrefixAndSuffix(string pattern, string value, bool expected)
 		{
-			Assert.Equal(expected, LevelVersionParser.parseSypportedSystems(pattern, value));
+			Assert.Equal(expected, LevelVersionParser.parseSupportedSystems(pattern, value));
 		}
 
 		[Fact]

@@ -48,15 +48,15 @@ namespace Rendavan.Gur
                 // This is the last start offset where the inner pattern still fits. If the value
                 // is shorter than the inner pattern it is negative, the loop never runs, and the
                 // result is false.
-                int ferIfiteratorCount = valLen - subIndex;
+                int lastOffset = valLen - subIndex;
 
-                for (int i = 0; i <= ferIfiteratorCount; i++)
+                for (int i = 0; i <= lastOffset; i++)
                 {
                     if (newPattern.Equals(val.Substring(i, newPattern.Length)))
                     {
                         result = true;
                         // Pushing i past the bound ends the scan at the first hit.
-                        i = ferIfiteratorCount + 1;
+                        i = lastOffset + 1;
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace Rendavan.Gur
              bool result = true;
             bool emptyVal = val.Equals("");
             int patLen = pattern.Length;
-            int insertCaracterIndex = pattern.IndexOf(critChar);
+            int caretIndex = pattern.IndexOf(critChar);
 
             //Pattern to evaluate and value is empty...
             if (patLen > 0 && emptyVal != false)
@@ -379,22 +379,22 @@ namespace Rendavan.Gur
                 result = LevelVersionParser.biggerEqual(pattern.Substring(0, pattern.Length - 1), val);
             }
             
-            else if (insertCaracterIndex != -1)
+            else if (caretIndex != -1)
             {
                 rendavanLog.Logger.Log(Level.FINE, "Version must be between the two versions");
                 // Only the first '^' splits the range, so any later '^' stays inside patternAbove.
-                string patterBelow = pattern.Substring(0, pattern.IndexOf("^"));
+                string patternBelow = pattern.Substring(0, pattern.IndexOf("^"));
                 string patternAbove = pattern.Substring(pattern.IndexOf("^") + 1);
 
                 // Both bounds are inclusive. For example, "1.0^2.0" accepts "1.0", "1.5" and
                 // "2.0".
-                if (LevelVersionParser.biggerEqual(patterBelow, val) && LevelVersionParser.smallerEqual(patternAbove, val))
+                if (LevelVersionParser.biggerEqual(patternBelow, val) && LevelVersionParser.smallerEqual(patternAbove, val))
                     result = true;
                 else
                     result = false;
             }
             
-            else if (insertCaracterIndex == -1)
+            else if (caretIndex == -1)
             {
                 rendavanLog.Logger.Log(Level.FINE, "Both Versions must be equals, pattern and value");
                 // Equality is textual on the truncated strings, so "1.0" and "1.00" are not equal
@@ -419,7 +419,7 @@ namespace Rendavan.Gur
         /// matches "1234567". With a trailing '*', the rest must be a prefix. Otherwise the text
         /// before the first '*' must be a prefix and the text after it a suffix.
         /// </summary>
-        public static bool parseSypportedSystems(string pattern, string val)
+        public static bool parseSupportedSystems(string pattern, string val)
         {
             bool result = false;
 
@@ -489,7 +489,7 @@ namespace Rendavan.Gur
         }
 
         /// <summary>
-        /// Every system code is currently accepted, so the check in parseSypportedSystems never
+        /// Every system code is currently accepted, so the check in parseSupportedSystems never
         /// filters anything out.
         /// </summary>
         static bool validateSystem(string val)
@@ -529,16 +529,16 @@ namespace Rendavan.Gur
                 v5 = "1234";
 
                 Console.WriteLine("No *:\n" +
-                    parseSypportedSystems(l1, v1) + ", " +
-                    parseSypportedSystems(l1, v2) + ", " +
-                    parseSypportedSystems(l1, v3) + ", " +
-                    parseSypportedSystems(l1, v4) + ", " +
-                    parseSypportedSystems(l1, v5) + "\n" +
-                    parseSypportedSystems(v1, l1) + ", " +
-                    parseSypportedSystems(v2, l1) + ", " +
-                    parseSypportedSystems(v3, l1) + ", " +
-                    parseSypportedSystems(v4, l1) + ", " +
-                    parseSypportedSystems(v5, l1));
+                    parseSupportedSystems(l1, v1) + ", " +
+                    parseSupportedSystems(l1, v2) + ", " +
+                    parseSupportedSystems(l1, v3) + ", " +
+                    parseSupportedSystems(l1, v4) + ", " +
+                    parseSupportedSystems(l1, v5) + "\n" +
+                    parseSupportedSystems(v1, l1) + ", " +
+                    parseSupportedSystems(v2, l1) + ", " +
+                    parseSupportedSystems(v3, l1) + ", " +
+                    parseSupportedSystems(v4, l1) + ", " +
+                    parseSupportedSystems(v5, l1));
 
 
                 l1 = "1234*";
@@ -551,21 +551,21 @@ namespace Rendavan.Gur
                 v5 = "1234A643";
 
                 Console.WriteLine("EndsWith *:\n" +
-                    parseSypportedSystems(l1, v1) + ", " +
-                    parseSypportedSystems(l1, v2) + ", " +
-                    parseSypportedSystems(l1, v3) + ", " +
-                    parseSypportedSystems(l1, v4) + ", " +
-                    parseSypportedSystems(l1, v5) + "\n" +
-                    parseSypportedSystems(l1_1, v1) + ", " +
-                    parseSypportedSystems(l1_1, v2) + ", " +
-                    parseSypportedSystems(l1_1, v3) + ", " +
-                    parseSypportedSystems(l1_1, v4) + ", " +
-                    parseSypportedSystems(l1_1, v5) + "\n" +
-                    parseSypportedSystems(l1_2, v1) + ", " +
-                    parseSypportedSystems(l1_2, v2) + ", " +
-                    parseSypportedSystems(l1_2, v3) + ", " +
-                    parseSypportedSystems(l1_2, v4) + ", " +
-                    parseSypportedSystems(l1_2, v5));
+                    parseSupportedSystems(l1, v1) + ", " +
+                    parseSupportedSystems(l1, v2) + ", " +
+                    parseSupportedSystems(l1, v3) + ", " +
+                    parseSupportedSystems(l1, v4) + ", " +
+                    parseSupportedSystems(l1, v5) + "\n" +
+                    parseSupportedSystems(l1_1, v1) + ", " +
+                    parseSupportedSystems(l1_1, v2) + ", " +
+                    parseSupportedSystems(l1_1, v3) + ", " +
+                    parseSupportedSystems(l1_1, v4) + ", " +
+                    parseSupportedSystems(l1_1, v5) + "\n" +
+                    parseSupportedSystems(l1_2, v1) + ", " +
+                    parseSupportedSystems(l1_2, v2) + ", " +
+                    parseSupportedSystems(l1_2, v3) + ", " +
+                    parseSupportedSystems(l1_2, v4) + ", " +
+                    parseSupportedSystems(l1_2, v5));
 
                 l1 = "1234*67";
                 l1_1 = "12345*7";
@@ -577,18 +577,18 @@ namespace Rendavan.Gur
                 string v6 = "1234A643";
 
                 Console.WriteLine("Contain *:\n" +
-                    parseSypportedSystems(l1, v1) + ", " +
-                    parseSypportedSystems(l1, v2) + ", " +
-                    parseSypportedSystems(l1, v3) + ", " +
-                    parseSypportedSystems(l1, v4) + ", " +
-                    parseSypportedSystems(l1, v5) + ", " +
-                    parseSypportedSystems(l1,v6) + "\n" +
-                    parseSypportedSystems(l1_1, v1) + ", " +
-                    parseSypportedSystems(l1_1, v2) + ", " +
-                    parseSypportedSystems(l1_1, v3) + ", " +
-                    parseSypportedSystems(l1_1, v4) + ", " +
-                    parseSypportedSystems(l1_1, v5) + ", " +
-                    parseSypportedSystems(l1_1, v6));
+                    parseSupportedSystems(l1, v1) + ", " +
+                    parseSupportedSystems(l1, v2) + ", " +
+                    parseSupportedSystems(l1, v3) + ", " +
+                    parseSupportedSystems(l1, v4) + ", " +
+                    parseSupportedSystems(l1, v5) + ", " +
+                    parseSupportedSystems(l1,v6) + "\n" +
+                    parseSupportedSystems(l1_1, v1) + ", " +
+                    parseSupportedSystems(l1_1, v2) + ", " +
+                    parseSupportedSystems(l1_1, v3) + ", " +
+                    parseSupportedSystems(l1_1, v4) + ", " +
+                    parseSupportedSystems(l1_1, v5) + ", " +
+                    parseSupportedSystems(l1_1, v6));
 
                 Console.ReadLine();
             }

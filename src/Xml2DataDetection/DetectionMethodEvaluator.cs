@@ -51,7 +51,7 @@ namespace Rendavan.Xml2DataDetection
 					return NoEgatherDetectionMethods.evalCoreqByVersion(method.Get("name"), method.Get("Version"), availableCoreqs);
 				case "_SupportedSystem":
 					foreach(string pattern in method.GetAll("Pattern"))
-						if(LevelVersionParser.parseSypportedSystems(pattern, parser.MTM))
+						if(LevelVersionParser.parseSupportedSystems(pattern, parser.MTM))
 							return true;
 					return false;
 				case "_OSLang":
