@@ -79,7 +79,7 @@ namespace Rendavan.Gur
 
 				}
 			}
-			logger.Logger.Log(Level.DEBUG,"Keys to Verify: "+strKeys.Substring(0,strKeys.Length)+"\nResult: "+isDetected);
+			logger.Logger.Log(Level.DEBUG,"Keys to Verify: "+strKeys+"\nResult: "+isDetected);
 			return isDetected;
 		}
 
@@ -88,9 +88,8 @@ namespace Rendavan.Gur
 			validateArguments(key,keyName,REG_SZ);
 			if(keyValue.Equals(null))throw new NullReferenceException();
 			bool registry_valueEquals = false;
-			string KEY = key;
-			string rkeyLocation = getKeyLocation(KEY);
-			string rOpenKey = getOpenKey(KEY);
+			string rkeyLocation = getKeyLocation(key);
+			string rOpenKey = getOpenKey(key);
 			Console.WriteLine("openKey: "+rOpenKey);
 			Console.WriteLine("keyLocation: "+rkeyLocation);
 			Console.WriteLine("keyName: "+keyName);
@@ -118,9 +117,8 @@ namespace Rendavan.Gur
 			validateArguments(key,keyName,REG_EXPAND_SZ);
 			if(keyValue.Length<=0)throw new NullReferenceException();
 			bool registry_valueEquals = true;
-			string KEY = key;
-			string rkeyLocation = getKeyLocation(KEY);
-			string rOpenKey = getOpenKey(KEY);
+			string rkeyLocation = getKeyLocation(key);
+			string rOpenKey = getOpenKey(key);
 			string[] registry_value;
 			try{
 				registry_value = Rendavan.Environment.Settings.getRegistryValueSZM(rOpenKey,rkeyLocation,keyName);
@@ -134,9 +132,9 @@ namespace Rendavan.Gur
 				return false;
 			int i=0;
 			// The loop runs over the registry entries and uses the same index into keyValue.
-			foreach(string rew in registry_value)
+			foreach(string entry in registry_value)
 			{
-				if(!rew.Equals(keyValue[i]))
+				if(!entry.Equals(keyValue[i]))
 				{
 					registry_valueEquals = false;
 					break;
@@ -153,9 +151,8 @@ namespace Rendavan.Gur
 			if(keyValue.Equals(null))throw new NullReferenceException();
 
 			bool registry_valueEquals = false;
-			string KEY = key;
-			string rkeyLocation = getKeyLocation(KEY);
-			string rOpenKey = getOpenKey(KEY);
+			string rkeyLocation = getKeyLocation(key);
+			string rOpenKey = getOpenKey(key);
 			int registry_value=0;
 			try{
 				registry_value = Rendavan.Environment.Settings.getRegistryValueDWord(rOpenKey,rkeyLocation,keyName);
@@ -177,9 +174,8 @@ namespace Rendavan.Gur
 			validateArguments(key,keyName,REG_BINARY);
 			if(keyValue.Length<=0)throw new NullReferenceException();
 			bool registry_valueEquals = true;
-			string KEY = key;
-			string rkeyLocation = getKeyLocation(KEY);
-			string rOpenKey = getOpenKey(KEY);
+			string rkeyLocation = getKeyLocation(key);
+			string rOpenKey = getOpenKey(key);
 
 			byte[] registry_value;
 			try{
@@ -196,14 +192,14 @@ namespace Rendavan.Gur
 			string temp ="\n\tReg\t\tXML\n\t";
 			// The comparison runs over the stored bytes. The logged table lists only the pairs
 			// that matched before the first difference.
-			foreach(byte st in registry_value)
+			foreach(byte stored in registry_value)
 			{ 
-				if(!st.Equals(keyValue[j]))
+				if(!stored.Equals(keyValue[j]))
 				{
 					registry_valueEquals = false;
 					break;
 				}
-				temp += st.ToString()+"\t->\t"+keyValue[j].ToString()+"\n\t";
+				temp += stored.ToString()+"\t->\t"+keyValue[j].ToString()+"\n\t";
 				j++;
 			}
 			logger.Info(temp);
@@ -221,9 +217,8 @@ namespace Rendavan.Gur
 			if(pattern == null)throw new NullReferenceException();
 
 			bool isLevelValid = false;
-			string KEY = key;
-			string rkeyLocation = getKeyLocation(KEY);
-			string rOpenKey = getOpenKey(KEY);
+			string rkeyLocation = getKeyLocation(key);
+			string rOpenKey = getOpenKey(key);
 			//Get value data based on its type
 			string regValue = GetRegistryValueAsString(rOpenKey,rkeyLocation,keyName);
 			if(regValue != null)
@@ -242,9 +237,8 @@ namespace Rendavan.Gur
 			if(pattern == null)throw new NullReferenceException();
 
 			bool isLevelValid = false;
-			string KEY = key;
-			string rkeyLocation = getKeyLocation(KEY);
-			string rOpenKey = getOpenKey(KEY);
+			string rkeyLocation = getKeyLocation(key);
+			string rOpenKey = getOpenKey(key);
 			//Get value data based on its type
 			string regValue = GetRegistryValueAsString(rOpenKey,rkeyLocation,keyName);
 			if(regValue != null)

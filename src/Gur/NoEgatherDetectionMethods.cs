@@ -34,9 +34,9 @@ namespace Rendavan.Gur
 				returnCode = Rendavan.Engine.WindowsServiceInstaller.ExecuteCommand(System.Environment.CurrentDirectory, cmd, args);
                 resultToReturn = (returnCode == expectedReturnCode);
 			}
-			catch (Exception tvsue)
+			catch (Exception e)
 			{
-                logger.Logger.Log(Level.ERROR, "Problem executing external detection file", tvsue);
+                logger.Logger.Log(Level.ERROR, "Problem executing external detection file", e);
 			}
 
             logger.Logger.Log(Level.DEBUG_LOW, "ReturnCode: " + returnCode + " ExpectedReturnCodes: " + expectedReturnCode + " Result: " + resultToReturn);
@@ -96,29 +96,29 @@ namespace Rendavan.Gur
         /// </summary>
         private static int runCmd(string cmd, string sArgs)
         {           
-            System.Diagnostics.Process Proc=new System.Diagnostics.Process();
-            System.Diagnostics.ProcessStartInfo endProc;
+            System.Diagnostics.Process process=new System.Diagnostics.Process();
+            System.Diagnostics.ProcessStartInfo startInfo;
             if (sArgs == null||sArgs=="")
-                endProc=new System.Diagnostics.ProcessStartInfo(cmd);
+                startInfo=new System.Diagnostics.ProcessStartInfo(cmd);
             else
-                endProc=new System.Diagnostics.ProcessStartInfo(cmd,sArgs);
+                startInfo=new System.Diagnostics.ProcessStartInfo(cmd,sArgs);
 			
-            endProc.WindowStyle=System.Diagnostics.ProcessWindowStyle.Hidden;
+            startInfo.WindowStyle=System.Diagnostics.ProcessWindowStyle.Hidden;
 						
-            Proc.StartInfo = endProc;
+            process.StartInfo = startInfo;
 			
-      	    Console.WriteLine("\n\nFileName Path: {0}\n\n",Proc.StartInfo.FileName.ToString());
+      	    Console.WriteLine("\n\nFileName Path: {0}\n\n",process.StartInfo.FileName);
 
-            Proc.Start();
+            process.Start();
             int extExitCode=0;
             
             try
             {
                 // Wait for Exit
-                while(!Proc.HasExited) 
-                    Proc.WaitForExit();
-                extExitCode = Proc.ExitCode;
-                Proc.Close();
+                while(!process.HasExited) 
+                    process.WaitForExit();
+                extExitCode = process.ExitCode;
+                process.Close();
             }
             catch(Exception e)
             {
@@ -290,9 +290,9 @@ namespace Rendavan.Gur
         //Method to evaluate coreq by version
         //@param coreqName: name of the coreq to check
         //@param coreqVersion: version of the coreq to check
-        //@param availableCorreqs: array of available coreqs in the computer
+        //@param availableCoreqs: array of available coreqs in the computer
         //returns true or false depending on result of version comparison
-        public static bool evalCoreqByVersion(string coreqName, string coreqVersion, Rendavan.Beans.CoreqID[] availableCorreqs)
+        public static bool evalCoreqByVersion(string coreqName, string coreqVersion, Rendavan.Beans.CoreqID[] availableCoreqs)
         {
             bool result = false;
             string coreqString = "";
@@ -300,23 +300,23 @@ namespace Rendavan.Gur
             if (coreqName == null) return false;
             if (coreqName.Equals("")) return false;
 
-            if (availableCorreqs == null)
+            if (availableCoreqs == null)
                 return result;
 
             bool coreqNamesEqual;
             bool coreqVersionsEqual;
             
             int i = 0;
-            for (; i < availableCorreqs.Length; i++){
-                coreqNamesEqual = coreqName.Equals(availableCorreqs[i].PackageId);
+            for (; i < availableCoreqs.Length; i++){
+                coreqNamesEqual = coreqName.Equals(availableCoreqs[i].PackageId);
                 // Evaluated for every entry, including those whose name does not match.
-                coreqVersionsEqual = LevelVersionParser.parseVersion(coreqVersion, availableCorreqs[i].PackageVersion);
+                coreqVersionsEqual = LevelVersionParser.parseVersion(coreqVersion, availableCoreqs[i].PackageVersion);
                 if (coreqNamesEqual){
                     if (coreqVersionsEqual){
                         result = true;
                         // Holds only the matched id, for the log. It stays empty when nothing
                         // matched.
-                        coreqString = availableCorreqs[i].PackageId + "\n";
+                        coreqString = availableCoreqs[i].PackageId + "\n";
                         break;
                     }
                 }
@@ -332,9 +332,9 @@ namespace Rendavan.Gur
         //Method to evaluate coreq by level
         //@param coreqName: name of the coreq to check
         //@param coreqLevel: level of the coreq to check
-        //@param availableCorreqs: array of available coreqs in the computer
+        //@param availableCoreqs: array of available coreqs in the computer
         //returns true or false depending on result of level comparison
-        public static bool evalCoreqByLevel(string coreqName, string coreqLevel, Rendavan.Beans.CoreqID[] availableCorreqs)
+        public static bool evalCoreqByLevel(string coreqName, string coreqLevel, Rendavan.Beans.CoreqID[] availableCoreqs)
         {
             bool result = false;
             string coreqString = "";
@@ -342,20 +342,20 @@ namespace Rendavan.Gur
             if (coreqName == null) return false;
             if (coreqName.Equals("")) return false;
 
-            if (availableCorreqs == null)
+            if (availableCoreqs == null)
                 return result;
 
             bool coreqNamesEqual;
             bool coreqVersionsEqual;
 
             int i = 0;
-            for (; i < availableCorreqs.Length; i++){
-                coreqNamesEqual = coreqName.Equals(availableCorreqs[i].PackageId);
-                coreqVersionsEqual = LevelVersionParser.parseLevel(coreqLevel, availableCorreqs[i].PackageVersion);
+            for (; i < availableCoreqs.Length; i++){
+                coreqNamesEqual = coreqName.Equals(availableCoreqs[i].PackageId);
+                coreqVersionsEqual = LevelVersionParser.parseLevel(coreqLevel, availableCoreqs[i].PackageVersion);
                 if (coreqNamesEqual){
                     if (coreqVersionsEqual){
                         result = true;
-                        coreqString = availableCorreqs[i].PackageId + "\n";
+                        coreqString = availableCoreqs[i].PackageId + "\n";
                         break;
                     }
                 }
