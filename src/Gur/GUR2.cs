@@ -24,7 +24,7 @@ namespace Rendavan.Gur
 		private string applicationID;  // Application id for filtering
 		private CoreqID[] coreqIDs;  // installed pkgs
 		private EnvironmentManager em = null;
-		private GurDebugger gD;
+		private GurDebugger debugger;
 		private Hashtable parentCoreqs = new Hashtable();
 		/// <summary>
 		/// Default constructor.
@@ -36,7 +36,7 @@ namespace Rendavan.Gur
 			em = EnvironmentManager.Instance;
 			// The debugger is built while egatherParser is still null; each evaluation assigns the
 			// current parser to it before tracing.
-			if (em.DebugEnable.Equals("YES")) gD = new GurDebugger(GetEgatherParser());
+			if (em.DebugEnable.Equals("YES")) debugger = new GurDebugger(GetEgatherParser());
 		}
 		/// <summary>
 		/// Sets the GUR's Egather parser pointer.This parser will contain 
@@ -70,7 +70,7 @@ namespace Rendavan.Gur
 			package = processor.Package;
 
 			// Start the debugger
-			if (em.DebugEnable.Equals("YES")) gD.Start(ud.FileName);
+			if (em.DebugEnable.Equals("YES")) debugger.Start(ud.FileName);
 		}
 		/// <summary>
 		/// Sets the applicaton ID for filtering
@@ -191,19 +191,19 @@ namespace Rendavan.Gur
 			}
 			logger.Logger.Log(Level.DEBUG, "Rule result: " + result);
 			if (em.DebugEnable.Equals("YES")) {
-				gD.Parser = GetEgatherParser();
+				debugger.Parser = GetEgatherParser();
 				// Each child node has its own try so a failing trace of one node does not stop the
 				// others or change the returned result.
-				for (int i=0; i<gD.root.GetSons().Length;i++) {
+				for (int i=0; i<debugger.root.GetSons().Length;i++) {
 					try
 					{
-						if(gD.root.GetSons()[i].Id.Equals("DetectInstall")) {
-							gD.EvaluateNode(gD.root.GetSons()[i]);
-							gD.root.GetSons()[i].Status = result;
-							gD.root.GetSons()[i].Eval = result.ToString();
-							string s = System.Environment.NewLine+"-" +gD.root.Id+
-								System.Environment.NewLine + gD.root.GetSons()[i].SonsString(1,2);
-							gD.LogIt(s);
+						if(debugger.root.GetSons()[i].Id.Equals("DetectInstall")) {
+							debugger.EvaluateNode(debugger.root.GetSons()[i]);
+							debugger.root.GetSons()[i].Status = result;
+							debugger.root.GetSons()[i].Eval = result.ToString();
+							string s = System.Environment.NewLine+"-" +debugger.root.Id+
+								System.Environment.NewLine + debugger.root.GetSons()[i].SonsString(1,2);
+							debugger.LogIt(s);
 						}
 					} catch (Exception ex) {
 						logger.Severe("GurDebugger DetectInstall Exception!!!\n" + ex.Message + "\n" + ex.StackTrace);
@@ -263,17 +263,17 @@ namespace Rendavan.Gur
 			}
 			logger.Logger.Log(Level.DEBUG, "Rule result: " + result);
 			if (em.DebugEnable.Equals("YES")) {
-				gD.Parser = GetEgatherParser();
-				for (int i=0; i<gD.root.GetSons().Length;i++) {
+				debugger.Parser = GetEgatherParser();
+				for (int i=0; i<debugger.root.GetSons().Length;i++) {
 					try
 					{
-						if(gD.root.GetSons()[i].Id.Equals("SeverityOverride")) {
-							gD.EvaluateNode(gD.root.GetSons()[i]);
-							gD.root.GetSons()[i].Status = result;
-							gD.root.GetSons()[i].Eval = result.ToString();
-							string s = System.Environment.NewLine+"-" +gD.root.Id+
-								System.Environment.NewLine + gD.root.GetSons()[i].SonsString(1,2);
-							gD.LogIt(s);
+						if(debugger.root.GetSons()[i].Id.Equals("SeverityOverride")) {
+							debugger.EvaluateNode(debugger.root.GetSons()[i]);
+							debugger.root.GetSons()[i].Status = result;
+							debugger.root.GetSons()[i].Eval = result.ToString();
+							string s = System.Environment.NewLine+"-" +debugger.root.Id+
+								System.Environment.NewLine + debugger.root.GetSons()[i].SonsString(1,2);
+							debugger.LogIt(s);
 						}
 					} catch (Exception ex) {
 						logger.Severe("GurDebugger SeverityOverride Exception!!!\n" + ex.Message + "\n" + ex.StackTrace);
@@ -319,20 +319,20 @@ namespace Rendavan.Gur
 			logger.Logger.Log(Level.DEBUG, "Rule result: " + result);
 			// debugger stuff
 			if (em.DebugEnable.Equals("YES")) {
-				gD.Parser = GetEgatherParser();
+				debugger.Parser = GetEgatherParser();
 				try
 				{
-					// The guard sits after gD.Parser is already assigned, so a null gD throws
-					// there and ends in the catch below.
-					if(gD != null) {
-						for (int i=0; i<gD.root.GetSons().Length;i++) {
-							if(gD.root.GetSons()[i].Id.Equals("Dependencies")) {
-								gD.EvaluateNode(gD.root.GetSons()[i]);
-								gD.root.GetSons()[i].Status = result;
-								gD.root.GetSons()[i].Eval = result.ToString();
-								string s = System.Environment.NewLine+"-" +gD.root.Id+
-									System.Environment.NewLine + gD.root.GetSons()[i].SonsString(1,2);
-								gD.LogIt(s);
+					// The guard sits after debugger.Parser is already assigned, so a null debugger
+					// throws there and ends in the catch below.
+					if(debugger != null) {
+						for (int i=0; i<debugger.root.GetSons().Length;i++) {
+							if(debugger.root.GetSons()[i].Id.Equals("Dependencies")) {
+								debugger.EvaluateNode(debugger.root.GetSons()[i]);
+								debugger.root.GetSons()[i].Status = result;
+								debugger.root.GetSons()[i].Eval = result.ToString();
+								string s = System.Environment.NewLine+"-" +debugger.root.Id+
+									System.Environment.NewLine + debugger.root.GetSons()[i].SonsString(1,2);
+								debugger.LogIt(s);
 							}
 						}
 					}
@@ -394,7 +394,7 @@ namespace Rendavan.Gur
 				// Facts come from the shared EgatherManager parser, so every GUR created here
 				// evaluates against the same gathered data.
 				newGUR.SetEGathererParser(EgatherManager.Egather);
-				if (newGUR.em.DebugEnable.Equals("YES")) newGUR.gD.Start(update.FileName);
+				if (newGUR.em.DebugEnable.Equals("YES")) newGUR.debugger.Start(update.FileName);
 			}
 			catch (Exception e)
 			{

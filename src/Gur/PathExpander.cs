@@ -39,7 +39,6 @@ namespace Rendavan.Gur
 
             Console.WriteLine("\nReceived Path: {0}", path);
 
-			string[] testArray = path.Split('%');
 			int varCount = 0;
 			// The first pass only counts '%' signs, to size indices. An odd last '%' pairs with
 			// none and stays in the text.
@@ -147,12 +146,9 @@ namespace Rendavan.Gur
 		{
             // Registry variables are checked only if nothing else gets matched.
             //Method to check and substitute
-            string test = subPath;
-
-            System.Environment.SpecialFolder tempSpFolder;
             string envVar;
 
-            switch (test)
+            switch (subPath)
             {
                 case DESKTOP:
                     subPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "\\";
@@ -181,10 +177,9 @@ namespace Rendavan.Gur
                     subPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System) + "\\";
                     break;
                 case ALLUSERS:
-                    tempSpFolder = System.Environment.SpecialFolder.CommonApplicationData;
                     try
                     {
-                        subPath = System.Environment.GetFolderPath(tempSpFolder);
+                        subPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
                         // The parent folder of CommonApplicationData. If this throws, subPath
                         // keeps the original token text.
                         subPath = subPath.Substring(0, subPath.LastIndexOf('\\')) + "\\";

@@ -22,7 +22,7 @@ namespace Rendavan.Gur
 		/// Token returned when redirection is disabled; it must be kept for the matching revert
 		/// call.
 		/// </summary>
-		private static IntPtr Ptr = IntPtr.Zero;
+		private static IntPtr redirectionToken = IntPtr.Zero;
 		private static string cpuAddressWidth = null;
 
 		private const string SYSTEM32       = "system32";
@@ -115,7 +115,7 @@ namespace Rendavan.Gur
 				{
 					// The API returns true on success, so the flag becomes false only when
 					// redirection was really turned off.
-					isWow64RedirectionEnabled = !Wow64DisableWow64FsRedirection( ref Ptr );
+					isWow64RedirectionEnabled = !Wow64DisableWow64FsRedirection( ref redirectionToken );
 				}
 			}
 			catch( Exception ex )
@@ -137,7 +137,7 @@ namespace Rendavan.Gur
 				{
 					// On a successful revert the flag becomes true; a failed revert leaves it
 					// false.
-					isWow64RedirectionEnabled = Wow64RevertWow64FsRedirection( Ptr );
+					isWow64RedirectionEnabled = Wow64RevertWow64FsRedirection( redirectionToken );
 				}
 			}
 			catch( Exception ex )
@@ -159,16 +159,16 @@ namespace Rendavan.Gur
 
 			path = path.ToLower();
 			string expectedPath = "";
-			string path2 = System.Environment.GetFolderPath( System.Environment.SpecialFolder.System ).ToLower();
+			string systemFolder = System.Environment.GetFolderPath( System.Environment.SpecialFolder.System ).ToLower();
 			// A 32-bit process is given the x86 folder as ProgramFiles; ProgramW6432 names the
 			// native one. The separator keeps "program files (x86)" from matching.
-			string path3 = ( System.Environment.GetEnvironmentVariable( "ProgramW6432" ) ?? System.Environment.GetFolderPath( System.Environment.SpecialFolder.ProgramFiles ) ).ToLower() + "\\";
+			string programFilesFolder = ( System.Environment.GetEnvironmentVariable( "ProgramW6432" ) ?? System.Environment.GetFolderPath( System.Environment.SpecialFolder.ProgramFiles ) ).ToLower() + "\\";
 
 			// The System32 check runs first, so a path containing both folders is converted only
 			// for System32. Replace changes every occurrence of the folder name in the path.
-			if( path.IndexOf( path2 ) >= 0 )
+			if( path.IndexOf( systemFolder ) >= 0 )
 				expectedPath = path.Replace( SYSTEM32, SYSWOW64 );
-			else if( path.IndexOf( path3 ) >= 0 )
+			else if( path.IndexOf( programFilesFolder ) >= 0 )
 				expectedPath = path.Replace( PROGRAMFILES, PROGRAMFILESX86 );
 
 			logger.Logger.Log( Telrevex.Util.Log.Level.DEBUG, "Output path: " + expectedPath );

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Rendavan.Gur
 {
 	/// <summary>
-	/// Summary description for RegistryKey.
+	/// Summary description for Wow64RegistryKey.
 	/// </summary>
 	public class Wow64RegistryKey
 	{
@@ -48,7 +48,7 @@ namespace Rendavan.Gur
 		/// KEY_QUERY_VALUE combined with KEY_WOW64_64KEY, so the 64-bit registry view is read
 		/// instead of the redirected 32-bit one.
 		/// </summary>
-		private const int KEY_ALL_WOW64   = 0x0101;
+		private const int KEY_ALL_WOW64   = KEY_QUERY_VALUE | KEY_WOW64_64KEY;
 
 		/// <summary>
 		/// Maps a root key name to its handle. Matching is exact and case sensitive; any unknown,
@@ -103,8 +103,6 @@ namespace Rendavan.Gur
 			}
 			else
 			{
-				int er = Marshal.GetLastWin32Error();
-
 				return false;
 			}
 		}
@@ -119,7 +117,7 @@ namespace Rendavan.Gur
 		{
 			byte[] bytes = new byte[0];
 			byte[] outBuffer = new byte[256];
-			uint type = ( uint )0x07;
+			uint type = 0x07;
 			int outSize = outBuffer.Length;
 
 			nuint regKeyId = TransferKeyName( keyName );
@@ -174,7 +172,7 @@ namespace Rendavan.Gur
 		private static RegType GetRegValueType( string keyName, string subKeyName, string valueName )
 		{
 			byte[] outBuffer = new byte[256];
-			uint type = ( uint )0;
+			uint type = 0;
 			int outSize = outBuffer.Length;
 
 			nuint regKeyId = TransferKeyName( keyName );
@@ -222,9 +220,8 @@ namespace Rendavan.Gur
 		public static string QueryRegValueType( string keyName, string subKeyName, string valueName )
 		{
 			string type = "";
-			byte[] bytes = new byte[0];
 			byte[] outBuffer = new byte[256];
-			uint typeNumber = ( uint )0;
+			uint typeNumber = 0;
 			int outSize = outBuffer.Length;
 
 			nuint regKeyId = TransferKeyName( keyName );
