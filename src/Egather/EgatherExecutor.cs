@@ -9,17 +9,16 @@ namespace Rendavan.Egather
 {
 	public class EgatherExecutor
 	{
-		private static string rendavanDirectory= Rendavan.Environment.EnvironmentManager.InstallDirectory;
 		private static string installDirectory= Rendavan.Environment.EnvironmentManager.InstallDirectory;
 		private static string egatherPath= installDirectory + "egather\\";
 
 		private const string EGATHERFILE= "ia.exe";
 		private const string EGATHERFILECOMPLETE= "sysreco";
 		private const string EGATHERFILEMIN= "sysrecomin";
-		private const string windowsService= "RendavanCommandLauncher.exe";
+		private const string commandLauncher= "RendavanCommandLauncher.exe";
 
-		private static string egatherCompleteArgs= "-filename\"" + egatherPath + "sysreco" + "\" -silent -local -p device_manager enable_hardwareid";
-		private static string egatherMinimalArgs= "-filename\"" + egatherPath + "sysrecomin" + "\" -silent -probes REGIONAL_SETTINGS GATHERER_INFORMATION SYSTEM_SUMMARY -local";
+		private static string egatherCompleteArgs= "-filename\"" + egatherPath + EGATHERFILECOMPLETE + "\" -silent -local -p device_manager enable_hardwareid";
+		private static string egatherMinimalArgs= "-filename\"" + egatherPath + EGATHERFILEMIN + "\" -silent -probes REGIONAL_SETTINGS GATHERER_INFORMATION SYSTEM_SUMMARY -local";
 
 		private Rendavan.Util.Log.RendavanLogger rendavanLogger= Rendavan.Util.Log.RendavanLogger.Instance;
 		
@@ -46,10 +45,10 @@ namespace Rendavan.Egather
 
 				Process myProcess = new Process();
 				string[] cmdLine= {ACTION_PARAM, command, ARGS_PARAM, arguments, DIRECTORY_PARAM, directory, INSTALL_TYPE_PARAM};
-				ProcessStartInfo myProcessStartInfo= new ProcessStartInfo(rendavanDirectory + windowsService, String.Concat(cmdLine));
+				ProcessStartInfo myProcessStartInfo= new ProcessStartInfo(installDirectory + commandLauncher, String.Concat(cmdLine));
 				myProcessStartInfo.WindowStyle= ProcessWindowStyle.Hidden;
 				myProcess.StartInfo= myProcessStartInfo; 
-				rendavanLogger.Info("FileName Path: " + myProcess.StartInfo.FileName.ToString());
+				rendavanLogger.Info("FileName Path: " + myProcess.StartInfo.FileName);
 				myProcess.Start();
 
 				// Loops until HasExited is true before ExitCode is read.
@@ -75,7 +74,7 @@ namespace Rendavan.Egather
 			int exitCode = 9;
 			try
 			{
-				Process myExcelProcess = new Process();
+				Process process = new Process();
 				ProcessStartInfo myProcessStartInfo;
 				if((sArgs == null) || (sArgs == ""))
 					myProcessStartInfo= new ProcessStartInfo(cmd);
@@ -83,15 +82,15 @@ namespace Rendavan.Egather
 					myProcessStartInfo= new ProcessStartInfo(cmd, sArgs);
 				 
 				myProcessStartInfo.WindowStyle= ProcessWindowStyle.Normal;
-				myExcelProcess.StartInfo= myProcessStartInfo; 
-				rendavanLogger.Info("\nFileName Path: {0}\n" + myExcelProcess.StartInfo.FileName.ToString());
-				myExcelProcess.Start();
+				process.StartInfo= myProcessStartInfo; 
+				rendavanLogger.Info("\nFileName Path: {0}\n" + process.StartInfo.FileName);
+				process.Start();
 
-				while (!myExcelProcess.HasExited)
-					myExcelProcess.WaitForExit();
+				while (!process.HasExited)
+					process.WaitForExit();
 
-				exitCode= myExcelProcess.ExitCode;
-				myExcelProcess.Close();
+				exitCode= process.ExitCode;
+				process.Close();
 			}
 			catch (System.Exception e)
 			{
@@ -111,8 +110,7 @@ namespace Rendavan.Egather
 		/// </summary>
 		private EgatherParser ExecuteEgather(String fileOutput, string args)
 		{
-			int iReturnedValue= 9;
-			iReturnedValue= RunAsWindowsService(egatherPath, EGATHERFILE, args);
+			int iReturnedValue= RunAsWindowsService(egatherPath, EGATHERFILE, args);
 			rendavanLogger.Info("RC eGatherer: " + iReturnedValue);
 
 			if (iReturnedValue != 0)
